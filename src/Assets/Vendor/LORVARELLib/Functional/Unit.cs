@@ -1,0 +1,5 @@
+namespace com.beltelor.LORVARELLib.Functional {
+  public struct Unit {
+    public override string ToString() => "Unit";
+  }
+}
