@@ -42,7 +42,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 
       var bannerFns = isBannerEnabled.opt(() =>
         new BannerFns(
-          showFn: type => {
+          show: type => {
             var bannerSize = getBannerSize();
             var position = getBannerPosition(type);
             if (Log.isDebug)
@@ -58,7 +58,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
             // the banner events logged above.
             return true;
           },
-          hideFn: InMobiAndroid.destroyBanner
+          hide: InMobiAndroid.destroyBanner
         )
       );
 
@@ -67,7 +67,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       InmobiInterstitial interstitial = null;
       var interstitialFns = isInterstitialEnabled.opt(() =>
         new InterstitialFns(
-          refreshFn: () => {
+          refresh: () => {
             // A pending or loaded ad is kept. Only a null or failed one is replaced by a new
             // request.
             if (interstitial != null && !interstitial.hasFailed()) {
@@ -78,7 +78,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
               interstitial = new InmobiInterstitial(config.inMobi.appId, false);
             }
           },
-          showFn: () => {
+          show: () => {
             if (interstitial == null) return false;
             if (interstitial.isReady()) {
               interstitial.show();

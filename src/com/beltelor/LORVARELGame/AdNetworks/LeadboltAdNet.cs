@@ -66,11 +66,11 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 
       var interstitialFns = hasInterstitials.opt(() =>
         new InterstitialFns(
-          refreshFn: () => {
+          refresh: () => {
             if (Log.isDebug) Log.rdebug("LeadboltDirect: requesting interstitial");
             AppTrackerAndroid.loadModuleToCache("inapp");
           },
-          showFn: () => {
+          show: () => {
             // Cleared before showing, so a second call fails until another module is cached.
             if (hasInterstitial) {
               hasInterstitial = false;
