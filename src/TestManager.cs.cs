@@ -63,6 +63,7 @@ public class Main : UnityEngine.MonoBehaviour {
 	}
 
 	void OnGUI() {
+		LORVARELGame.OnGUI();
 		if (Settings.GUI_SETTINGS) {
 			int pos = 0;
 			System.Func<UnityEngine.Rect> rectFunc = () => new UnityEngine.Rect(0, pos++ * 75, 150, 50);
@@ -117,6 +118,7 @@ public class Main : UnityEngine.MonoBehaviour {
 		sm.AddScreen(new StoryScreen());
 		sm.AddScreen(new ShopScreen());
 		sm.AddScreen(new ExitScreen());
+		Helpers.GUIConfig(root);
 
 		var g = LORVARELGame.instance;
 		g.configuration.onSuccess(

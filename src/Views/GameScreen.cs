@@ -88,7 +88,7 @@ namespace Views {
 			pauseScreen.Find<dfControl>("Menu").Click += (dfControl control, dfMouseEventArgs @event) => {
 				// The menu can be pressed while paused at timeScale 0, so time is restored before
 				// leaving.
-				Time.timeScale = 1f;
+				resumeClick();
 				onBack();
 			};
 		

@@ -54,7 +54,7 @@ public class StoryScreen : BaseScreen {
       }
     }
 
-    BackClick();
+    if (Main.sm.currentScreen == this) BackClick();
   }
 }
 }

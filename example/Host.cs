@@ -1,0 +1,168 @@
+// The start: builds the scene the game's Main expects (the host's part of a Unity scene) and runs
+// its frames; the text device reads commands and prints what the screen shows.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+
+namespace Example {
+  public static class Host {
+    /// <summary>Builds a fresh scene with Main in it and runs its first frames.</summary>
+    public static global::Main Build(string dataPath = null) {
+      StandIn.Reset();
+      if (dataPath != null) StandIn.dataPath = dataPath;
+      var camera = new GameObject("Main Camera").AddComponent<Camera>();
+      camera.tag = "MainCamera";
+      camera.orthographic = true;
+      camera.orthographicSize = 6.655f; // the table (13.31 high) fills the screen
+      camera.transform.position = new Vector3(0, 0, -10);
+
+      var uiRoot = new GameObject("UI Root").AddComponent<dfGUIManager>();
+      Panel(uiRoot.transform, "Root");
+      var overlay = new GameObject("UI Overlay").AddComponent<dfGUIManager>();
+      var overlayPanel = Panel(overlay.transform, "Overlay");
+      overlayPanel.AddControl<dfLabel>().name = "Overlay Text";
+
+      new GameObject("Table").AddComponent<MeshRenderer>();
+      Physics2D.IgnoreLayerCollision(Layer.FLYING, Layer.OBSTACLES); // jumping mice pass over obstacles
+      var main = new GameObject("Main").AddComponent<global::Main>();
+      Wait(0.5f);
+      return main;
+    }
+
+    static dfPanel Panel(Transform parent, string name) {
+      var go = new GameObject(name);
+      go.transform.SetParent(parent, false);
+      var panel = go.AddComponent<dfPanel>();
+      panel.Size = new Vector2(Screen.width, Screen.height);
+      return panel;
+    }
+
+    public static void Wait(float seconds) {
+      for (var i = 0; i < seconds * 60; i++) StandIn.Frame();
+    }
+
+    /// <summary>Shown controls under the screens' root and the overlay, topmost (dialogs) first.</summary>
+    public static List<dfControl> Shown() {
+      var all = new List<dfControl>();
+      foreach (var root in new dfControl[] { global::Main.rootOverlay, global::Main.root })
+        all.AddRange(root.GetComponentsInChildren<dfControl>(true).Where(c => c != root && c.IsShown));
+      return all.OrderByDescending(Z).ToList();
+    }
+
+    static int Z(dfControl c) {
+      var z = 0;
+      for (var t = c.transform; t != null; t = t.parent) {
+        var d = t.GetComponent<dfControl>();
+        if (d != null) z = Math.Max(z, d.zindex);
+      }
+      return z;
+    }
+
+    /// <summary>The shown control named NAME, or A/B for a B inside an A.</summary>
+    public static dfControl Find(string path) {
+      var names = path.Split('/');
+      return Shown().FirstOrDefault(c => {
+        var t = c.transform;
+        for (var i = names.Length - 1; i >= 0; i--) {
+          while (t != null && t.name != names[i]) { if (i == names.Length - 1) return false; t = t.parent; }
+          if (t == null) return false;
+          t = t.parent;
+        }
+        return true;
+      });
+    }
+
+    public static bool Tap(string path) {
+      var control = Find(path);
+      var tapped = control != null && dfGUIManager.Tap(control);
+      Wait(1);
+      return tapped;
+    }
+
+    /// <summary>Presses at the first point, moves to the second over half a second, releases.</summary>
+    public static void Swipe(Vector2 from, Vector2 to) {
+      StandIn.pointer = from;
+      StandIn.pointerDown = true;
+      StandIn.Frame();
+      for (var i = 1; i <= 30; i++) {
+        StandIn.pointer = Vector2.Lerp(from, to, i / 30f);
+        StandIn.Frame();
+      }
+      StandIn.pointerDown = false;
+      Wait(1);
+    }
+
+    public static void Back() {
+      StandIn.PressKey(KeyCode.Escape);
+      Wait(1);
+    }
+
+    public static void Gui(string label) {
+      StandIn.PressGuiButton(label);
+      Wait(0.5f);
+    }
+
+    static string P(Vector3 world) {
+      var s = Camera.main.WorldToScreenPoint(world);
+      return string.Format(CultureInfo.InvariantCulture, "({0:0},{1:0})", s.x, s.y);
+    }
+
+    /// <summary>What the screen shows: the screen, its dialogs, its controls, and in a level the slab and the mice.</summary>
+    public static string Describe() {
+      var sb = new StringBuilder();
+      var screen = global::Main.sm.currentScreen;
+      sb.AppendLine("screen: " + (screen == null ? "none" : screen.containerName));
+      foreach (var c in Shown()) {
+        string what = null;
+        if (c is dfLabel l) what = "\"" + l.Text + "\"";
+        else if (c is dfButton b) what = "[" + b.Text + "]";
+        else if (c is dfSprite s && !string.IsNullOrEmpty(s.SpriteName)) what = "<" + s.SpriteName + ">";
+        else if (c is dfProgressBar p) what = p.Value.ToString("0.00", CultureInfo.InvariantCulture);
+        else if (c.transform.parent != null && c.transform.parent.GetComponent<dfControl>() == global::Main.rootOverlay)
+          what = "(dialog)";
+        if (what != null) sb.AppendLine("  " + c.name + " " + what);
+      }
+      foreach (var label in StandIn.guiButtons) sb.AppendLine("  gui [" + label + "]");
+      if (Camera.main != null && Camera.main.enabled) {
+        foreach (var edge in UnityEngine.Object.FindObjectsOfType<EdgeCollider2D>()) {
+          var kind = edge.gameObject.layer == Layer.OBSTACLES ? "obstacle" : edge.GetComponent<MeshFilter>() != null ? "slab" : null;
+          if (kind == null) continue;
+          sb.AppendLine(kind + ": " + string.Join(" ", edge.points.Select(p => P(edge.transform.TransformPoint(p)))));
+        }
+        foreach (var mouse in UnityEngine.Object.FindObjectsOfType<Mouse>())
+          sb.AppendLine(mouse.name.Replace("(Clone)", "") + " at " + P(mouse.transform.position));
+      }
+      return sb.ToString();
+    }
+
+    /// <summary>Runs the text device: one command a line, the screen printed after each.</summary>
+    public static void Run(TextReader input, TextWriter output) {
+      output.Write(Describe());
+      string line;
+      while (!StandIn.quit && (line = input.ReadLine()) != null) {
+        var words = line.Trim().Split(' ', 2);
+        var arg = words.Length > 1 ? words[1] : "";
+        switch (words[0]) {
+          case "tap":
+            if (!Tap(arg)) { output.WriteLine("no shown control " + arg); continue; }
+            break;
+          case "swipe":
+            var n = arg.Split(' ').Select(a => float.Parse(a, CultureInfo.InvariantCulture)).ToArray();
+            Swipe(new Vector2(n[0], n[1]), new Vector2(n[2], n[3]));
+            break;
+          case "back": Back(); break;
+          case "gui": Gui(arg); break;
+          case "wait": Wait(float.Parse(arg, CultureInfo.InvariantCulture)); break;
+          case "quit": return;
+          case "": continue;
+          default: output.WriteLine("commands: tap NAME, swipe X1 Y1 X2 Y2, back, gui LABEL, wait SECONDS, quit"); continue;
+        }
+        output.Write(Describe());
+      }
+    }
+  }
+}
