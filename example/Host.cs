@@ -111,20 +111,48 @@ namespace Example {
       return string.Format(CultureInfo.InvariantCulture, "({0:0},{1:0})", s.x, s.y);
     }
 
+    // The screen container or dialog a control sits in: the child of the root or of the overlay.
+    static Transform Container(dfControl c) {
+      var t = c.transform;
+      while (t.parent != null && t.parent != global::Main.root.transform && t.parent != global::Main.rootOverlay.transform) t = t.parent;
+      return t;
+    }
+
+    static string PathOf(dfControl c, Transform container) {
+      var path = c.name;
+      for (var t = c.transform; t != container; t = t.parent) if (t.parent != container) path = t.parent.name + "/" + path;
+      return path;
+    }
+
+    // A control faded out to nothing (opacity 0 here or above) shows nothing.
+    static bool Faded(dfControl c) {
+      for (var t = c.transform; t != null; t = t.parent) {
+        var d = t.GetComponent<dfControl>();
+        if (d != null && d.Opacity <= 0) return true;
+      }
+      return false;
+    }
+
     /// <summary>What the screen shows: the screen, its dialogs, its controls, and in a level the slab and the mice.</summary>
     public static string Describe() {
       var sb = new StringBuilder();
       var screen = global::Main.sm.currentScreen;
       sb.AppendLine("screen: " + (screen == null ? "none" : screen.containerName));
+      Transform last = null;
       foreach (var c in Shown()) {
+        if (Faded(c)) continue;
         string what = null;
         if (c is dfLabel l) what = "\"" + l.Text + "\"";
         else if (c is dfButton b) what = "[" + b.Text + "]";
         else if (c is dfSprite s && !string.IsNullOrEmpty(s.SpriteName)) what = "<" + s.SpriteName + ">";
         else if (c is dfProgressBar p) what = p.Value.ToString("0.00", CultureInfo.InvariantCulture);
-        else if (c.transform.parent != null && c.transform.parent.GetComponent<dfControl>() == global::Main.rootOverlay)
-          what = "(dialog)";
-        if (what != null) sb.AppendLine("  " + c.name + " " + what);
+        if (what == null) continue;
+        if (c == global::Main.overlayText) { sb.AppendLine("  overlay " + what); continue; }
+        var container = Container(c);
+        if (container != last && (screen == null || container != screen.container.transform))
+          sb.AppendLine("dialog: " + container.name.Replace("(Clone)", ""));
+        last = container;
+        sb.AppendLine("  " + PathOf(c, container) + " " + what);
       }
       foreach (var label in StandIn.guiButtons) sb.AppendLine("  gui [" + label + "]");
       if (Camera.main != null && Camera.main.enabled) {

@@ -6,7 +6,7 @@ using UnityEngine;
 namespace Example {
   public static class Program {
     public static void Main() {
-      Host.Build(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "cheese-game"));
+      Host.Build(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "cheese-game"));
       Host.Run(Console.In, Console.Out);
     }
   }

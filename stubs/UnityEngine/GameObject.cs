@@ -9,6 +9,7 @@ namespace UnityEngine {
     internal static readonly List<GameObject> scene = new List<GameObject>();
     internal static bool building; // set while Resources builds a prefab asset
     internal readonly bool asset;
+    internal bool keep; // kept across StandIn.Reset (DontDestroyOnLoad)
     internal bool live; // active in the scene as last seen by Refresh
     internal readonly List<Component> components = new List<Component>();
     public Transform transform { get; }

@@ -94,6 +94,9 @@ namespace UnityEngine {
       }
     }
 
+    // A new scene restarts the clock: a kept coroutine's wait is moved along with it.
+    internal void Rebase(double now) { if (wait is double at) wait = at - now; frame = -1; }
+
     bool Ready(bool fixedStep) {
       if (done || owner.destroyed) return false;
       if (wait is WaitForFixedUpdate) return fixedStep;

@@ -21,8 +21,11 @@ namespace UnityEngine {
     internal static readonly List<(Object o, double at)> doomed = new List<(Object, double)>();
     public static void Destroy(Object obj) => Destroy(obj, 0);
     public static void Destroy(Object obj, float t) { if (!Dead(obj)) doomed.Add((obj, Time.now + t)); }
-    // There is only one scene, never unloaded.
-    public static void DontDestroyOnLoad(Object obj) { }
+    // The object's root survives a new scene (StandIn.Reset).
+    public static void DontDestroyOnLoad(Object obj) {
+      var g = obj as GameObject ?? (obj as Component)?.gameObject;
+      if (g != null) g.transform.root.gameObject.keep = true;
+    }
 
     // End of frame: destroy what is due (also what OnDestroy destroys meanwhile).
     internal static void DestroyDue() {

@@ -55,10 +55,13 @@ namespace UnityEngine {
       Object.DestroyDue();
     }
 
-    // A fresh scene: every object destroyed now, time, input and GUI reset; prefs stay.
+    // A new scene, as a scene load: every object but those kept by DontDestroyOnLoad destroyed now, time, input
+    // and GUI reset; pending requests and prefs go on.
     public static void Reset() {
-      foreach (var g in GameObject.scene.ToArray()) if (g.transform.parent_ is null) Object.DestroyNow(g);
-      GameObject.scene.Clear(); Object.doomed.Clear(); Coroutine.all.Clear(); WWW.pending.Clear();
+      foreach (var g in GameObject.scene.ToArray()) if (g.transform.parent_ is null && !g.keep) Object.DestroyNow(g);
+      foreach (var d in Object.doomed.ToArray()) Object.DestroyNow(d.o);
+      Object.doomed.Clear(); Coroutine.all.RemoveAll(c => c.owner.destroyed);
+      foreach (var c in Coroutine.all) c.Rebase(Time.now);
       Time.Reset(); fixedAcc = 0;
       keys.Clear(); Input.keysDown.Clear(); Input.down = Input.up = wasDown = pointerDown = false; pointer = Vector3.zero;
       GUI.press = null; GUI.enabled = true; guiButtons.Clear();
