@@ -79,7 +79,7 @@ public class LorvarelAdsImpl : LORVARELAds {
     manualInterstitialCooldown = manual.map(a => a.cooldown);
 
     midGameInterstitials = config.interstitials.flatMap(a => a.midgame);
-    lastInterstitial = config.interstitials.map(a => 0 - a.globalCooldown - a.globalDelay).getOrElse(() => int.MinValue);
+    lastInterstitial = config.interstitials.map(a => 0 - a.globalCooldown + a.globalDelay).getOrElse(() => int.MinValue);
     globalCooldown = config.interstitials.map(a => a.globalCooldown).getOrElse(() => 0);
   }
 

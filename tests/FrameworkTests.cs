@@ -144,13 +144,15 @@ namespace Tests {
     }
 
     [Fact]
-    public void Ads_GlobalInterstitialCooldown() {
-      var ads = Ads(0, 3);
+    public void Ads_GlobalInterstitialDelayAndCooldown() {
+      var ads = Ads(0, 3, j => j["ads"]["interstitials"]["global-delay"] = 2);
       Until(1);
-      Assert.True(ads.showInterstitial());
-      Until(2);
       Assert.False(ads.showInterstitial());
+      Until(2);
+      Assert.True(ads.showInterstitial());
       Until(4);
+      Assert.False(ads.showInterstitial());
+      Until(5);
       Assert.True(ads.showInterstitial());
     }
 
