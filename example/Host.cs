@@ -124,13 +124,16 @@ namespace Example {
       return path;
     }
 
-    // A control faded out to nothing (opacity 0 here or above) shows nothing.
+    // A control faded out to nothing (opacity 0 here or above), or moved off the screen, shows nothing.
     static bool Faded(dfControl c) {
+      var at = Vector3.zero;
       for (var t = c.transform; t != null; t = t.parent) {
         var d = t.GetComponent<dfControl>();
-        if (d != null && d.Opacity <= 0) return true;
+        if (d == null) continue;
+        if (d.Opacity <= 0) return true;
+        at += d.RelativePosition;
       }
-      return false;
+      return at.x >= Screen.width || at.x + c.Width < 0 || at.y >= Screen.height || at.y + c.Height < 0;
     }
 
     /// <summary>What the screen shows: the screen, its dialogs, its controls, and in a level the slab and the mice.</summary>
@@ -159,7 +162,9 @@ namespace Example {
         foreach (var edge in UnityEngine.Object.FindObjectsOfType<EdgeCollider2D>()) {
           var kind = edge.gameObject.layer == Layer.OBSTACLES ? "obstacle" : edge.GetComponent<MeshFilter>() != null ? "slab" : null;
           if (kind == null) continue;
-          sb.AppendLine(kind + ": " + string.Join(" ", edge.points.Select(p => P(edge.transform.TransformPoint(p)))));
+          var pts = edge.points; // corners only: points on a straight run are left out
+          var corners = pts.Where((p, i) => i == 0 || i == pts.Length - 1 || Mathf.Abs((p.x - pts[i - 1].x) * (pts[i + 1].y - p.y) - (p.y - pts[i - 1].y) * (pts[i + 1].x - p.x)) > 1e-4f);
+          sb.AppendLine(kind + ": " + string.Join(" ", corners.Select(p => P(edge.transform.TransformPoint(p)))));
         }
         foreach (var mouse in UnityEngine.Object.FindObjectsOfType<Mouse>())
           sb.AppendLine(mouse.name.Replace("(Clone)", "") + " at " + P(mouse.transform.position));

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using Example;
 
 namespace Tests {
@@ -8,11 +9,18 @@ namespace Tests {
   /// saved progress in a folder of its own.
   /// </summary>
   public abstract class JobTest {
+    // The test run is one app run: the game is started once through Main, as on a device, before
+    // any test, so its framework is set up with Main's callbacks.
+    [ModuleInitializer]
+    internal static void StartTheGame() { Host.Build(NewFolder()); }
+
+    static string NewFolder() { return Path.Combine(Path.GetTempPath(), "cheese-tests", Guid.NewGuid().ToString("N")); }
+
     protected JobTest() {
-      // A fresh start: the models are made anew and read the new folder's progress.
-      ModelLocator.GetModelInstance<Stats>();
-      ModelLocator.Cleanup();
-      Host.Build(Path.Combine(Path.GetTempPath(), "cheese-tests", Guid.NewGuid().ToString("N")));
+      var folder = NewFolder();
+      UnityEngine.StandIn.dataPath = folder;
+      stats.Clear();
+      Host.Build(folder);
     }
 
     protected static Stats stats { get { return ModelLocator.GetModelInstance<Stats>(); } }
