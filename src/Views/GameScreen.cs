@@ -86,8 +86,8 @@ namespace Views {
 			muteControl.Click += (dfControl control, dfMouseEventArgs @event) => muteClick();
 
 			pauseScreen.Find<dfControl>("Menu").Click += (dfControl control, dfMouseEventArgs @event) => {
-				// The menu can be pressed while paused at timeScale 0, so time is restored before
-				// leaving.
+				// The menu can be pressed while paused at timeScale 0, so the pause is ended (time
+				// restored, modal popped) before leaving.
 				resumeClick();
 				onBack();
 			};
