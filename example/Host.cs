@@ -194,7 +194,7 @@ namespace Example {
           case "": continue;
           default: output.WriteLine("commands: tap NAME, swipe X1 Y1 X2 Y2, back, gui LABEL, wait SECONDS, quit"); continue;
         }
-        output.Write(Describe());
+        output.Write(StandIn.quit ? "the game quit\n" : Describe());
       }
     }
   }
