@@ -16,7 +16,6 @@ namespace Example {
       if (dataPath != null) StandIn.dataPath = dataPath;
       var camera = new GameObject("Main Camera").AddComponent<Camera>();
       camera.tag = "MainCamera";
-      camera.orthographic = true;
       camera.orthographicSize = 6.655f; // the table (13.31 high) fills the screen
       camera.transform.position = new Vector3(0, 0, -10);
 

@@ -1,7 +1,6 @@
 // Starts the game on the stand-ins and hands standard input to the text device.
 using System;
 using System.IO;
-using UnityEngine;
 
 namespace Example {
   public static class Program {

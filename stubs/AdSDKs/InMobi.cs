@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 public enum InMobiAdSize { BANNER_320x50, BANNER_728x90 }
 public enum InMobiAdPosition { TOP, BOTTOM }
-public enum IMErrorCode { INTERNAL_ERROR, INVALID_REQUEST, NETWORK_ERROR, NO_FILL }
+public enum IMErrorCode { }
 
 public static class InMobiAndroid {
   public static void init(string appId, Dictionary<string, string> additionalParams) { }

@@ -5,8 +5,8 @@ namespace StartApp {
     public enum BannerPosition { Top, Bottom }
     public enum InterstitialMode { AUTOMATIC, FULLPAGE, OVERLAY, OFFERWALL }
 
-    public interface AdEventListener { void onReceiveAd(); void onFailedToReceiveAd(); }
-    public interface AdDisplayListener { void adHidden(); void adDisplayed(); void adClicked(); }
+    public interface AdEventListener { void onReceiveAd(); }
+    public interface AdDisplayListener { void adHidden(); void adDisplayed(); }
 
     public StartAppWrapper(string appId, string developerId, bool enableReturnAds) { }
 

@@ -30,8 +30,7 @@ namespace Batch {
 
   public class PushModule {
     public string GCMSenderID;
-    public bool registered;
-    public void RegisterForRemoteNotifications() { registered = true; }
+    public void RegisterForRemoteNotifications() { }
     public void DismissNotifications() { }
   }
 
@@ -44,10 +43,8 @@ namespace Batch {
   public class BatchPlugin {
     public readonly PushModule Push = new PushModule();
     public readonly UnlockModule Unlock = new UnlockModule();
-    public string APIKey { get; private set; }
 
     public void StartPlugin(string apiKey) {
-      APIKey = apiKey;
       StandIn.started.Add(this);
     }
   }

@@ -7,15 +7,14 @@ namespace ClipperLib {
   public struct IntPoint {
     public long X, Y;
     public IntPoint(long x, long y) { X = x; Y = y; }
-    public IntPoint(double x, double y) { X = (long)x; Y = (long)y; }
   }
 
   public enum PolyType { ptSubject, ptClip }
-  // Same order as Clipper2's ClipType after its NoClip, and as its FillRule, EndType.
-  public enum ClipType { ctIntersection, ctUnion, ctDifference, ctXor }
-  public enum PolyFillType { pftEvenOdd, pftNonZero, pftPositive, pftNegative }
-  public enum JoinType { jtSquare, jtRound, jtMiter }
-  public enum EndType { etClosedPolygon, etClosedLine, etOpenButt, etOpenSquare, etOpenRound }
+  // Numbered as Clipper2's ClipType after its NoClip, and as its FillRule, EndType.
+  public enum ClipType { ctDifference = 2 }
+  public enum PolyFillType { pftEvenOdd }
+  public enum JoinType { jtSquare, jtRound }
+  public enum EndType { etClosedPolygon }
 
   // Holds the closed result tree and, apart, the open paths.
   public class PolyTree {

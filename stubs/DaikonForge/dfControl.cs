@@ -5,15 +5,12 @@ using UnityEngine;
 [System.Flags]
 public enum dfAnchorStyle { None = 0, Top = 1, Bottom = 2, Left = 4, Right = 8, All = 15, CenterHorizontal = 64, CenterVertical = 128, Proportional = 256 }
 
-public enum dfPivotPoint { TopLeft, TopCenter, TopRight, MiddleLeft, MiddleCenter, MiddleRight, BottomLeft, BottomCenter, BottomRight }
+public enum dfPivotPoint { MiddleCenter }
 
 public delegate void MouseEventHandler(dfControl control, dfMouseEventArgs mouseEvent);
 public delegate void PropertyChangedEventHandler<T>(dfControl control, T value);
 
-public class dfMouseEventArgs {
-  public dfControl Source;
-  public dfMouseEventArgs(dfControl source) { Source = source; }
-}
+public class dfMouseEventArgs { }
 
 public class dfControl : MonoBehaviour {
   // Handlers live outside the instance's fields, so a copy made by Instantiate starts with none.
@@ -22,12 +19,11 @@ public class dfControl : MonoBehaviour {
   Handlers H => handlers.GetOrCreateValue(this);
   public event MouseEventHandler Click { add { H.click += value; } remove { H.click -= value; } }
   public event PropertyChangedEventHandler<Vector2> SizeChanged { add { H.sizeChanged += value; } remove { H.sizeChanged -= value; } }
-  internal void RaiseClick() { H.click?.Invoke(this, new dfMouseEventArgs(this)); }
+  internal void RaiseClick() { H.click?.Invoke(this, new dfMouseEventArgs()); }
 
   public bool IsVisible = true, IsEnabled = true, IsInteractive = true, CanFocus, AutoFocus, ClipChildren;
   public int zindex, ZOrder;
   public float Opacity = 1;
-  public Color Color = new Color(1, 1, 1, 1);
   public dfAnchorStyle Anchor = dfAnchorStyle.Top | dfAnchorStyle.Left;
   public dfPivotPoint Pivot;
   // Pixels from the parent's top-left corner, y down.

@@ -6,12 +6,8 @@ namespace UnityEngine {
     public AndroidJavaObject(string className, params object[] args) { }
     public void Call(string methodName, params object[] args) { }
     public T Call<T>(string methodName, params object[] args) => Blank<T>();
-    public void CallStatic(string methodName, params object[] args) { }
-    public T CallStatic<T>(string methodName, params object[] args) => Blank<T>();
     public T Get<T>(string fieldName) => Blank<T>();
     public T GetStatic<T>(string fieldName) => Blank<T>();
-    public void Set<T>(string fieldName, T value) { }
-    public void SetStatic<T>(string fieldName, T value) { }
     public void Dispose() { }
 
     // "" for strings, a blank object for bridge types, the default otherwise.

@@ -10,13 +10,11 @@ using System.Text.Json;
 using System.Threading.Tasks;
 
 namespace UnityEngine {
-  public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+  public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
 
   public static class Application {
     public static RuntimePlatform platform => StandIn.platform;
     public static bool isEditor => false;
-    public static bool isPlaying => true;
-    public static string persistentDataPath => StandIn.dataPath;
     public static string streamingAssetsPath => StandIn.streamingAssetsPath;
     public static void OpenURL(string url) { StandIn.openedUrls.Add(url); Console.WriteLine("OpenURL: " + url); }
     public static void Quit() { StandIn.quit = true; MonoBehaviour.Broadcast("OnApplicationQuit", null, false); }
@@ -28,7 +26,7 @@ namespace UnityEngine {
 
   // Kept in one JSON file under StandIn.dataPath, written on every change.
   public static class PlayerPrefs {
-    static Dictionary<string, string[]> prefs; // key -> [kind i/f/s, value]
+    static Dictionary<string, string[]> prefs; // key -> [kind i/s, value]
     static string loadedFrom;
     static string File => Path.Combine(StandIn.dataPath, "PlayerPrefs.json");
     static Dictionary<string, string[]> P {
@@ -43,14 +41,10 @@ namespace UnityEngine {
     static void Set(string key, string kind, string value) { P[key] = new[] { kind, value }; Save(); }
     static string Get(string key, string kind) => P.TryGetValue(key, out var v) && v[0] == kind ? v[1] : null;
     public static void SetInt(string key, int value) => Set(key, "i", value.ToString(CultureInfo.InvariantCulture));
-    public static void SetFloat(string key, float value) => Set(key, "f", value.ToString("R", CultureInfo.InvariantCulture));
     public static void SetString(string key, string value) => Set(key, "s", value);
     public static int GetInt(string key, int defaultValue = 0) { var v = Get(key, "i"); return v == null ? defaultValue : int.Parse(v, CultureInfo.InvariantCulture); }
-    public static float GetFloat(string key, float defaultValue = 0) { var v = Get(key, "f"); return v == null ? defaultValue : float.Parse(v, CultureInfo.InvariantCulture); }
     public static string GetString(string key, string defaultValue = "") => Get(key, "s") ?? defaultValue;
     public static bool HasKey(string key) => P.ContainsKey(key);
-    public static void DeleteKey(string key) { if (P.Remove(key)) Save(); }
-    public static void DeleteAll() { P.Clear(); Save(); }
     public static void Save() {
       Directory.CreateDirectory(StandIn.dataPath);
       System.IO.File.WriteAllText(File, JsonSerializer.Serialize(P));

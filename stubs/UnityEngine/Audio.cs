@@ -16,7 +16,7 @@ namespace UnityEngine {
     public float volume = 1;
     public bool loop, mute;
     bool playing;
-    // A clip has no length here, so a source plays until Stop.
+    // A clip has no length here, so a source plays on.
     public bool isPlaying => playing;
 
     void Log(AudioClip c, float v) {
@@ -24,6 +24,5 @@ namespace UnityEngine {
     }
     public void Play() { playing = clip != null; Log(clip, 1); }
     public void PlayOneShot(AudioClip c, float volumeScale = 1) => Log(c, volumeScale);
-    public void Stop() => playing = false;
   }
 }

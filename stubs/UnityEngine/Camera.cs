@@ -1,8 +1,7 @@
 // Stand-in for the Unity engine: Camera (orthographic only).
 namespace UnityEngine {
   public class Camera : Behaviour {
-    public bool orthographic = true;
-    public float orthographicSize = 5, depth, nearClipPlane = 0.3f;
+    public float orthographicSize = 5, nearClipPlane = 0.3f;
     public float aspect => (float)Screen.width / Screen.height;
 
     // The enabled camera on an active object tagged "MainCamera" or named "Main Camera".

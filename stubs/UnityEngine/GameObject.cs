@@ -42,12 +42,8 @@ namespace UnityEngine {
 
     public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
     public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
-    public T[] GetComponents<T>() => components.OfType<T>().ToArray();
-    public Component[] GetComponents(Type type) => components.Where(type.IsInstanceOfType).ToArray();
     public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-    public Component GetComponentInChildren(Type type, bool includeInactive = false) => (Component)Tree(includeInactive).FirstOrDefault(type.IsInstanceOfType);
     public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Tree(includeInactive).OfType<T>().ToArray();
-    public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => Tree(includeInactive).Where(type.IsInstanceOfType).Cast<Component>().ToArray();
 
     // Components of this object and its descendants, depth first, skipping inactive objects unless asked.
     IEnumerable<object> Tree(bool inactive) {
@@ -71,8 +67,6 @@ namespace UnityEngine {
       foreach (var t in transform.children.ToArray()) t.gameObject.Refresh();
     }
 
-    public bool CompareTag(string t) => tag == t;
-
     // Calls the message on each enabled script of this object (arg passed if the method takes one).
     internal void StandInSend(string message, object arg = null) {
       foreach (var c in components.ToArray()) if (c is MonoBehaviour b && b.running) b.Send(message, arg);
@@ -83,12 +77,9 @@ namespace UnityEngine {
     public GameObject gameObject { get; internal set; }
     public Transform transform => gameObject.transform;
     public override string name { get => gameObject.name; set => gameObject.name = value; }
-    public string tag { get => gameObject.tag; set => gameObject.tag = value; }
+    public string tag { set => gameObject.tag = value; }
     public bool CompareTag(string t) => gameObject.tag == t;
     public T GetComponent<T>() => gameObject.GetComponent<T>();
-    public Component GetComponent(Type type) => gameObject.GetComponent(type);
-    public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-    public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
     public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
   }
 
@@ -98,6 +89,5 @@ namespace UnityEngine {
       get => _enabled;
       set { if (_enabled == value) return; _enabled = value; (this as MonoBehaviour)?.Sync(); }
     }
-    public bool isActiveAndEnabled => _enabled && gameObject.activeInHierarchy;
   }
 }

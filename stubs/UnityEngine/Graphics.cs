@@ -2,15 +2,14 @@
 namespace UnityEngine {
   public class Mesh : Object {
     Vector3[] v = new Vector3[0], n = new Vector3[0];
-    Vector2[] uv_ = new Vector2[0];
     int[] t = new int[0];
     // Getters hand out copies, as in Unity.
-    public Vector3[] vertices { get => (Vector3[])v.Clone(); set => v = (Vector3[])value.Clone(); }
+    public Vector3[] vertices { set => v = (Vector3[])value.Clone(); }
     public Vector3[] normals { get => (Vector3[])n.Clone(); set => n = (Vector3[])value.Clone(); }
-    public Vector2[] uv { get => (Vector2[])uv_.Clone(); set => uv_ = (Vector2[])value.Clone(); }
-    public int[] triangles { get => (int[])t.Clone(); set => t = (int[])value.Clone(); }
+    public Vector2[] uv { set { } }
+    public int[] triangles { set => t = (int[])value.Clone(); }
     public Bounds bounds;
-    public void Clear() { v = new Vector3[0]; n = new Vector3[0]; uv_ = new Vector2[0]; t = new int[0]; }
+    public void Clear() { v = new Vector3[0]; n = new Vector3[0]; t = new int[0]; }
 
     // Each vertex gets the normalized sum of the unit normals of the triangles that use it.
     public void RecalculateNormals() {
@@ -31,13 +30,10 @@ namespace UnityEngine {
 
   public class MeshFilter : Component {
     public Mesh mesh;
-    public Mesh sharedMesh { get => mesh; set => mesh = value; }
   }
 
   public class Renderer : Component {
-    public bool enabled = true;
     Material mat;
-    public Material sharedMaterial { get => mat; set => mat = value; }
     // Reading material gives this renderer its own copy the first time, as in Unity.
     public Material material {
       get {
@@ -65,10 +61,8 @@ namespace UnityEngine {
 
   public class Texture : Object { }
 
-  // Records the last state asked to play.
   public class Animator : Behaviour {
-    public string standInState;
-    public void Play(string stateName) => standInState = stateName;
+    public void Play(string stateName) { }
   }
 
   // Emission switches and simulated time are recorded; no particles exist.

@@ -7,9 +7,6 @@ namespace UnityEngine {
     public float x, y;
     public Vector2(float x, float y) { this.x = x; this.y = y; }
     public static Vector2 zero => new Vector2(0, 0);
-    public static Vector2 one => new Vector2(1, 1);
-    public static Vector2 up => new Vector2(0, 1);
-    public static Vector2 right => new Vector2(1, 0);
     public float sqrMagnitude => x * x + y * y;
     public float magnitude => (float)Math.Sqrt(sqrMagnitude);
     public Vector2 normalized { get { var v = this; v.Normalize(); return v; } }
@@ -21,7 +18,6 @@ namespace UnityEngine {
     public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
     public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
     public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-    public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
     public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
     // Equality is approximate, as in Unity.
     public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 1e-10f;
@@ -39,10 +35,7 @@ namespace UnityEngine {
     public Vector3(float x, float y) { this.x = x; this.y = y; z = 0; }
     public static Vector3 zero => new Vector3(0, 0, 0);
     public static Vector3 one => new Vector3(1, 1, 1);
-    public static Vector3 up => new Vector3(0, 1, 0);
-    public static Vector3 down => new Vector3(0, -1, 0);
     public static Vector3 left => new Vector3(-1, 0, 0);
-    public static Vector3 right => new Vector3(1, 0, 0);
     public static Vector3 forward => new Vector3(0, 0, 1);
     public static Vector3 back => new Vector3(0, 0, -1);
     public float sqrMagnitude => x * x + y * y + z * z;
@@ -52,7 +45,6 @@ namespace UnityEngine {
     public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
     public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
     public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
-    public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
     public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) => a + (b - a) * t;
     public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
     public static Vector3 Reflect(Vector3 d, Vector3 n) => d - 2 * Dot(d, n) * n;
@@ -62,8 +54,6 @@ namespace UnityEngine {
     public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
     public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
     public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
-    public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 1e-10f;
-    public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
     public override bool Equals(object o) => o is Vector3 v && x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z);
     public override int GetHashCode() => HashCode.Combine(x, y, z);
     public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
@@ -78,9 +68,6 @@ namespace UnityEngine {
       float h = angle * Mathf.Deg2Rad / 2, s = Mathf.Sin(h);
       return new Quaternion(axis.x * s, axis.y * s, axis.z * s, Mathf.Cos(h));
     }
-    // Unity order: z first, then x, then y.
-    public static Quaternion Euler(float x, float y, float z) => AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
-    public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
     public Vector3 eulerAngles {
       get {
         float m12 = 2 * (y * z - w * x), ex, ey, ez;
@@ -94,7 +81,6 @@ namespace UnityEngine {
         }
         return new Vector3(Mathf.Repeat(ex, 360), Mathf.Repeat(ey, 360), Mathf.Repeat(ez, 360));
       }
-      set { this = Euler(value); }
     }
     public static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
     public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
@@ -118,8 +104,6 @@ namespace UnityEngine {
       var t = 2 * Vector3.Cross(u, v);
       return v + q.w * t + Vector3.Cross(u, t);
     }
-    public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
-    public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
     public override bool Equals(object o) => o is Quaternion q && x.Equals(q.x) && y.Equals(q.y) && z.Equals(q.z) && w.Equals(q.w);
     public override int GetHashCode() => HashCode.Combine(x, y, z, w);
   }
@@ -127,54 +111,32 @@ namespace UnityEngine {
   public static class Mathf {
     public const float PI = (float)Math.PI, Deg2Rad = PI / 180, Rad2Deg = 180 / PI, Epsilon = float.Epsilon;
     public static float Abs(float f) => Math.Abs(f);
-    public static int Abs(int i) => Math.Abs(i);
     public static float Min(float a, float b) => a < b ? a : b;
     public static int Min(int a, int b) => a < b ? a : b;
     public static float Max(float a, float b) => a > b ? a : b;
     public static int Max(int a, int b) => a > b ? a : b;
     public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
-    public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
     public static float Clamp01(float v) => Clamp(v, 0, 1);
-    public static float Sqrt(float f) => (float)Math.Sqrt(f);
-    public static float Pow(float f, float p) => (float)Math.Pow(f, p);
     public static float Sin(float f) => (float)Math.Sin(f);
     public static float Cos(float f) => (float)Math.Cos(f);
-    public static float Atan(float f) => (float)Math.Atan(f);
     public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
-    public static float Acos(float f) => (float)Math.Acos(f);
     public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-    public static float Round(float f) => (float)Math.Round(f);
-    public static int RoundToInt(float f) => (int)Math.Round(f);
     public static float Floor(float f) => (float)Math.Floor(f);
     public static int FloorToInt(float f) => (int)Math.Floor(f);
     public static float Ceil(float f) => (float)Math.Ceiling(f);
-    public static int CeilToInt(float f) => (int)Math.Ceiling(f);
-    public static float Sign(float f) => f >= 0 ? 1 : -1;
     public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0, length);
     public static bool Approximately(float a, float b) => Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8);
   }
 
   public struct Rect {
-    public float x, y, width, height;
-    public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-    public float xMin => x;
-    public float yMin => y;
-    public float xMax => x + width;
-    public float yMax => y + height;
-    public bool Contains(Vector2 p) => p.x >= x && p.x < xMax && p.y >= y && p.y < yMax;
+    public Rect(float x, float y, float width, float height) { }
   }
 
   public struct Color {
     public float r, g, b, a;
     public Color(float r, float g, float b, float a = 1) { this.r = r; this.g = g; this.b = b; this.a = a; }
     public static Color white => new Color(1, 1, 1);
-    public static Color black => new Color(0, 0, 0);
-    public static Color red => new Color(1, 0, 0);
     public static Color green => new Color(0, 1, 0);
-    public static Color blue => new Color(0, 0, 1);
-    public static Color clear => new Color(0, 0, 0, 0);
-    public static Color Lerp(Color x, Color y, float t) { t = Mathf.Clamp01(t); return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t); }
-    public static Color operator *(Color c, float d) => new Color(c.r * d, c.g * d, c.b * d, c.a * d);
     public static bool operator ==(Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
     public static bool operator !=(Color x, Color y) => !(x == y);
     public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
@@ -186,8 +148,6 @@ namespace UnityEngine {
   public struct Color32 {
     public byte r, g, b, a;
     public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-    static byte B(float f) => (byte)Math.Round(Mathf.Clamp01(f) * 255);
-    public static implicit operator Color32(Color c) => new Color32(B(c.r), B(c.g), B(c.b), B(c.a));
   }
 
   public struct Ray {
@@ -200,7 +160,6 @@ namespace UnityEngine {
     public Vector3 normal;
     public float distance;
     public Plane(Vector3 inNormal, float d) { normal = inNormal.normalized; distance = d; }
-    public Plane(Vector3 inNormal, Vector3 point) { normal = inNormal.normalized; distance = -Vector3.Dot(normal, point); }
     public float GetDistanceToPoint(Vector3 p) => Vector3.Dot(normal, p) + distance;
     // False when parallel or the plane is behind the ray; enter is then 0 (parallel) or the negative distance.
     public bool Raycast(Ray ray, out float enter) {
@@ -214,7 +173,6 @@ namespace UnityEngine {
   public struct Bounds {
     public Vector3 center, extents;
     public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size / 2; }
-    public Vector3 size { get => extents * 2; set => extents = value / 2; }
     public Vector3 min => center - extents;
     public Vector3 max => center + extents;
     public void Encapsulate(Vector3 p) {
@@ -227,7 +185,6 @@ namespace UnityEngine {
 
   public static class Random {
     static System.Random rng = new System.Random();
-    public static void InitState(int seed) => rng = new System.Random(seed);
     public static float value => (float)rng.NextDouble();
     // Max is exclusive for ints (unless min == max) and inclusive for floats.
     public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);

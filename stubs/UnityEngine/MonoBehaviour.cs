@@ -55,14 +55,12 @@ namespace UnityEngine {
 
     public Coroutine StartCoroutine(IEnumerator routine) {
       if (!gameObject.live) { Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!"); return null; }
-      var c = new Coroutine { owner = this, root = routine };
+      var c = new Coroutine { owner = this };
       c.stack.Push(routine);
       Coroutine.all.Add(c);
       c.Step();
       return c;
     }
-    public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-    public void StopCoroutine(IEnumerator routine) { foreach (var c in Coroutine.all) if (ReferenceEquals(c.owner, this) && c.root == routine) c.done = true; }
     public void StopAllCoroutines() { foreach (var c in Coroutine.all) if (ReferenceEquals(c.owner, this)) c.done = true; }
   }
 
@@ -73,7 +71,6 @@ namespace UnityEngine {
   public sealed class Coroutine : YieldInstruction {
     internal static readonly List<Coroutine> all = new List<Coroutine>();
     internal MonoBehaviour owner;
-    internal IEnumerator root;
     internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
     internal bool done;
     object wait; // null (next frame), double (resume at scaled time), WaitForFixedUpdate, Coroutine or WWW

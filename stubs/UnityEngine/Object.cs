@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine {
@@ -47,22 +46,11 @@ namespace UnityEngine {
       else o.destroyed = true;
     }
 
-    public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, false);
-    public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false);
-    public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Clone(original, parent, worldPositionStays);
-    public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Instantiate(original, position, rotation, null);
-    public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object {
-      var c = Clone(original, parent, true);
-      var t = c is GameObject g ? g.transform : ((Component)c).transform;
-      t.position = position; t.rotation = rotation;
-      return (T)c;
-    }
-    public static Object Instantiate(Object original) => Clone(original, null, false);
-    public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Instantiate<Object>(original, position, rotation, null);
+    public static T Instantiate<T>(T original) where T : Object => (T)Clone(original);
 
     // Copies the whole object: components are MemberwiseClone'd, then their references into the
     // copied hierarchy (fields, arrays and lists, which get their own copy) point at the copies.
-    static Object Clone(Object original, Transform parent, bool worldStays) {
+    static Object Clone(Object original) {
       if (!(original is GameObject) && !(original is Component)) { var o = (Object)original.MemberwiseClone(); o.name = original.name + "(Clone)"; return o; }
       var src = original as GameObject ?? ((Component)original).gameObject;
       var map = new Dictionary<Object, Object>();
@@ -72,7 +60,6 @@ namespace UnityEngine {
       var st = src.transform;
       root.localPosition = st.position; root.localRotation = st.rotation; root.localScale = st.localScale;
       foreach (var c in made) Remap(c, map);
-      if (parent != null) root.SetParent(parent, worldStays);
       root.gameObject.Refresh();
       return map[original];
     }

@@ -36,16 +36,10 @@ namespace UnityEngine {
   }
 
   public struct ContactPoint2D {
-    public Vector2 point, normal;
-    public Collider2D collider, otherCollider;
+    public Vector2 normal;
   }
 
-  // Seen from the receiver: collider, gameObject and rigidbody are the other party's.
   public class Collision2D {
-    public Collider2D collider;
-    public GameObject gameObject;
-    public Rigidbody2D rigidbody;
-    public Vector2 relativeVelocity;
     public ContactPoint2D[] contacts;
   }
 
@@ -54,7 +48,6 @@ namespace UnityEngine {
     static HashSet<(CircleCollider2D, EdgeCollider2D, int)> touching = new HashSet<(CircleCollider2D, EdgeCollider2D, int)>();
 
     public static void IgnoreLayerCollision(int a, int b, bool ignore = true) => ignored[a, b] = ignored[b, a] = ignore;
-    public static bool GetIgnoreLayerCollision(int a, int b) => ignored[a, b];
 
     internal static Vector2 Closest(Vector2 a, Vector2 b, Vector2 p) {
       var d = b - a;
@@ -75,7 +68,7 @@ namespace UnityEngine {
         if (!c.enabled || c.isTrigger || body == null || body.isKinematic) continue;
         foreach (var e in edges) {
           if (!e.enabled || e.isTrigger || e.gameObject == c.gameObject || ignored[c.gameObject.layer, e.gameObject.layer]) continue;
-          Vector2 start = c.Center, center = start, sum = Vector2.zero, point = Vector2.zero, normal = Vector2.zero;
+          Vector2 start = c.Center, center = start, sum = Vector2.zero, normal = Vector2.zero;
           float r = c.WorldRadius, deepest = -1;
           for (int i = 0; i + 1 < e.points.Length; i++) {
             var q = Closest(e.World(i), e.World(i + 1), center);
@@ -87,17 +80,14 @@ namespace UnityEngine {
             if (d >= r) continue;
             normal = d > 1e-6f ? (center - q) / d : -body.velocity.normalized;
             center += normal * (r - d);
-            if (!was) { sum += normal; if (r - d > deepest) { deepest = r - d; point = q; } }
+            if (!was) { sum += normal; if (r - d > deepest) deepest = r - d; }
           }
           c.transform.position += (Vector3)(center - start);
           if (deepest < 0) continue;
           if (sum.sqrMagnitude > 1e-12f) normal = sum.normalized;
-          var eb = e.GetComponent<Rigidbody2D>();
-          var ev = eb != null ? eb.velocity : Vector2.zero;
-          var cp = new ContactPoint2D { point = point, normal = normal, collider = e, otherCollider = c };
-          sends.Add((c.gameObject, new Collision2D { collider = e, gameObject = e.gameObject, rigidbody = eb, relativeVelocity = ev - body.velocity, contacts = new[] { cp } }));
-          cp.collider = c; cp.otherCollider = e;
-          sends.Add((e.gameObject, new Collision2D { collider = c, gameObject = c.gameObject, rigidbody = body, relativeVelocity = body.velocity - ev, contacts = new[] { cp } }));
+          var cp = new ContactPoint2D { normal = normal };
+          sends.Add((c.gameObject, new Collision2D { contacts = new[] { cp } }));
+          sends.Add((e.gameObject, new Collision2D { contacts = new[] { cp } }));
         }
       }
       touching = now;

@@ -13,7 +13,6 @@ namespace UnityEngine {
   public class TextAsset : Object {
     public byte[] bytes { get; }
     public string text => Encoding.UTF8.GetString(bytes);
-    public TextAsset(string text) { bytes = Encoding.UTF8.GetBytes(text); }
     internal TextAsset(byte[] data) { bytes = data; }
   }
 
@@ -22,7 +21,6 @@ namespace UnityEngine {
     internal static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
 
     public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
-    public static Object Load(string path) => Load(path, typeof(Object));
     public static Object Load(string path, Type type) {
       var full = Path.Combine(StandIn.resourcesPath, path);
       if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) || type == typeof(Object) && File.Exists(full + ".prefab")) {

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 
 namespace UnityEngine {
   public static class StandIn {
@@ -15,8 +14,8 @@ namespace UnityEngine {
     public static List<string> guiButtons = new List<string>();
     public static string streamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
     static string _resources = Path.Combine(AppContext.BaseDirectory, "Resources");
-    public static string resourcesPath { get => _resources; set { _resources = value; Resources.cache.Clear(); } }
-    // persistentDataPath and the PlayerPrefs file (reloaded when this changes).
+    public static string resourcesPath { get => _resources; }
+    // The folder of the PlayerPrefs file (reloaded when this changes).
     public static string dataPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "PersistentData");
 
     static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
@@ -25,8 +24,6 @@ namespace UnityEngine {
 
     public static void PressKey(KeyCode key) => keys.Add(key);
     public static void PressGuiButton(string label) => GUI.press = label;
-    public static void SetScreen(int width, int height) { Screen.width = width; Screen.height = height; }
-    public static void Pause(bool paused) => MonoBehaviour.Broadcast("OnApplicationPause", paused, false);
 
     // One frame of 1/60 s real time.
     public static void Frame() {
@@ -34,7 +31,7 @@ namespace UnityEngine {
       Time.unscaledDelta = frameTime; Time.unscaled += frameTime;
       Time.delta = frameTime * Time.timeScale; Time.now += Time.delta;
       Input.keysDown = new HashSet<KeyCode>(keys); keys.Clear();
-      Input.down = pointerDown && !wasDown; Input.up = !pointerDown && wasDown; wasDown = pointerDown;
+      Input.down = pointerDown && !wasDown; wasDown = pointerDown;
       WWW.CompleteAll();
       // Fixed steps of 0.02 s while the scaled accumulator allows.
       for (fixedAcc += Time.delta; fixedAcc >= Time.fixedDeltaTime - 1e-7; fixedAcc -= Time.fixedDeltaTime) {
@@ -63,7 +60,7 @@ namespace UnityEngine {
       Object.doomed.Clear(); Coroutine.all.RemoveAll(c => c.owner.destroyed);
       foreach (var c in Coroutine.all) c.Rebase(Time.now);
       Time.Reset(); fixedAcc = 0;
-      keys.Clear(); Input.keysDown.Clear(); Input.down = Input.up = wasDown = pointerDown = false; pointer = Vector3.zero;
+      keys.Clear(); Input.keysDown.Clear(); Input.down = wasDown = pointerDown = false; pointer = Vector3.zero;
       GUI.press = null; GUI.enabled = true; guiButtons.Clear();
       quit = false; openedUrls.Clear();
     }

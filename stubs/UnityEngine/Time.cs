@@ -11,32 +11,30 @@ namespace UnityEngine {
     public static float deltaTime => inFixed ? fixedDeltaTime : delta;
     public static float fixedDeltaTime { get; set; } = 0.02f;
     public static float timeScale { get; set; } = 1;
-    public static float unscaledTime => (float)unscaled;
     public static float unscaledDeltaTime => unscaledDelta;
     public static float realtimeSinceStartup => (float)unscaled;
     public static int frameCount { get; internal set; }
     internal static void Reset() { now = fixedNow = unscaled = 0; delta = unscaledDelta = 0; frameCount = 0; timeScale = 1; fixedDeltaTime = 0.02f; inFixed = false; }
   }
 
-  public enum KeyCode { None = 0, Escape = 27 }
+  public enum KeyCode { Escape = 27 }
 
   public static class Input {
     internal static HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-    internal static bool down, up;
+    internal static bool down;
     public static Vector3 mousePosition => StandIn.pointer;
     public static bool GetMouseButton(int button) => button == 0 && StandIn.pointerDown;
     public static bool GetMouseButtonDown(int button) => button == 0 && down;
-    public static bool GetMouseButtonUp(int button) => button == 0 && up;
     public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
     public static bool simulateMouseWithTouches { get; set; } = true;
   }
 
-  public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
+  public enum ScreenOrientation { Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight }
   public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
 
   public static class Screen {
-    public static int width { get; internal set; } = 640;
-    public static int height { get; internal set; } = 1136;
+    public static int width { get; } = 640;
+    public static int height { get; } = 1136;
     public static bool autorotateToPortrait { get; set; }
     public static bool autorotateToPortraitUpsideDown { get; set; }
     public static bool autorotateToLandscapeLeft { get; set; }
@@ -62,16 +60,11 @@ namespace UnityEngine {
   public static class Debug {
     public static bool isDebugBuild => false;
     public static void Log(object message) => Write(LogType.Log, message);
-    public static void Log(object message, Object context) => Write(LogType.Log, message);
     public static void LogWarning(object message) => Write(LogType.Warning, message);
-    public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
     public static void LogError(object message) => Write(LogType.Error, message);
-    public static void LogError(object message, Object context) => Write(LogType.Error, message);
     public static void LogException(Exception e) => Write(LogType.Exception, e.GetType().Name + ": " + e.Message, e.StackTrace);
-    public static void LogException(Exception e, Object context) => LogException(e);
     public static void DrawLine(Vector3 start, Vector3 end) { }
     public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0, bool depthTest = true) { }
-    public static void DrawRay(Vector3 start, Vector3 dir) { }
     public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0, bool depthTest = true) { }
 
     // One line on stderr (stdout stays the host's), then the registered log callbacks.

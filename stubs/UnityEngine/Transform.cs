@@ -11,7 +11,6 @@ namespace UnityEngine {
     public Vector3 localScale { get; set; } = Vector3.one;
 
     public Transform parent { get => parent_; set => SetParent(value, true); }
-    public void SetParent(Transform p) => SetParent(p, true);
     public void SetParent(Transform p, bool worldPositionStays) {
       Vector3 wp = position, ws = lossyScale;
       Quaternion wr = rotation;
@@ -30,18 +29,12 @@ namespace UnityEngine {
     public Vector3 position { get => parent_ is null ? localPosition : parent_.TransformPoint(localPosition); set => localPosition = parent_ is null ? value : parent_.InverseTransformPoint(value); }
     public Quaternion rotation { get => parent_ is null ? localRotation : parent_.rotation * localRotation; set => localRotation = parent_ is null ? value : Quaternion.Inverse(parent_.rotation) * value; }
     public Vector3 lossyScale => parent_ is null ? localScale : Vector3.Scale(parent_.lossyScale, localScale);
-    public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-    public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
-    public Vector3 up => rotation * Vector3.up;
-    public Vector3 right => rotation * Vector3.right;
-    public Vector3 forward => rotation * Vector3.forward;
 
     public Vector3 TransformPoint(Vector3 p) => rotation * Vector3.Scale(lossyScale, p) + position;
     public Vector3 InverseTransformPoint(Vector3 p) => Div(Quaternion.Inverse(rotation) * (p - position), lossyScale);
     static Vector3 Div(Vector3 a, Vector3 b) => new Vector3(b.x == 0 ? 0 : a.x / b.x, b.y == 0 ? 0 : a.y / b.y, b.z == 0 ? 0 : a.z / b.z);
 
     public void Rotate(Vector3 axis, float angle) => localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
-    public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
 
     public Transform root => parent_ is null ? this : parent_.root;
     public int childCount => children.Count;

@@ -12,12 +12,7 @@ namespace com.beltelor.LORVARELGame {
     bool showBanner();
     void hideBanner();
     Option<AdNetwork> isIncentivizedAvailable();
-    Option<Future<bool>> showIncentivized();
     Option<Future<bool>> showIncentivized(AdNetwork network);
     bool showInterstitial();
-    bool showStartInterstitial();
-    bool showQuitInterstitial();
-    bool startMidgameInterstitials();
-    void stopMidgameInterstitials();
   }
 }

@@ -17,12 +17,7 @@ namespace com.beltelor.LORVARELGame {
     public bool showBanner() => log("showBanner");
     public void hideBanner() => log("hideBanner");
     public Option<AdNetwork> isIncentivizedAvailable() => logNone<AdNetwork>("isIncentivizedAvailable");
-    public Option<Future<bool>> showIncentivized() => logNone<Future<bool>>("showIncentivized");
     public Option<Future<bool>> showIncentivized(AdNetwork network) => logNone<Future<bool>>($"showIncentivized({network})");
     public bool showInterstitial() => log("showInterstitial");
-    public bool showStartInterstitial() => log("showStartInterstitial");
-    public bool showQuitInterstitial() => log("showQuitInterstitial");
-    public bool startMidgameInterstitials() => log("startMidgameInterstitials");
-    public void stopMidgameInterstitials() => log("stopMidgameInterstitials");
   }
 }

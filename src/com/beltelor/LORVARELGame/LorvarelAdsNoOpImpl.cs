@@ -15,12 +15,7 @@ namespace com.beltelor.LORVARELGame {
     public bool showBanner() => false;
     public void hideBanner() { }
     public Option<AdNetwork> isIncentivizedAvailable() => F.none<AdNetwork>();
-    public Option<Future<bool>> showIncentivized() => F.none<Future<bool>>();
     public Option<Future<bool>> showIncentivized(AdNetwork network) => F.none<Future<bool>>();
     public bool showInterstitial() => false;
-    public bool showStartInterstitial() => false;
-    public bool showQuitInterstitial() => false;
-    public bool startMidgameInterstitials() => false;
-    public void stopMidgameInterstitials() { }
   }
 }

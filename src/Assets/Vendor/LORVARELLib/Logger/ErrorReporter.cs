@@ -4,12 +4,6 @@ namespace com.beltelor.LORVARELLib.Logger {
   public static class ErrorReporter {
     public struct AppInfo {
       public readonly string bundleIdentifier, bundleVersion, productName;
-
-      public AppInfo(string bundleIdentifier, string bundleVersion, string productName) {
-        this.bundleIdentifier = bundleIdentifier;
-        this.bundleVersion = bundleVersion;
-        this.productName = productName;
-      }
     }
 
     public delegate void OnError(LogType type, string message, string backtrace);

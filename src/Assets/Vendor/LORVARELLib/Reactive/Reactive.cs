@@ -13,12 +13,10 @@ namespace com.beltelor.LORVARELLib.Reactive {
   }
 
   /// <summary>A value that can be watched: subscribe gives the current value at once, then each change.</summary>
-  public interface IRxVal<A> : IObservable<A> {
-    A value { get; }
-  }
+  public interface IRxVal<A> : IObservable<A> { }
 
   public interface IRxRef<A> : IRxVal<A> {
-    new A value { get; set; }
+    A value { get; set; }
   }
 
   public static class RxRef {

@@ -5,10 +5,10 @@ using UnityEngine;
 
 namespace com.beltelor.LORVARELGame.Config {
   public class AdmobCfg {
-    public readonly string publisherId, interstitialId, bannerId;
+    public readonly string interstitialId, bannerId;
     public readonly Option<bool> childDirected;
     public AdmobCfg(string publisherId, string interstitialId, string bannerId, Option<bool> childDirected) {
-      this.publisherId = publisherId; this.interstitialId = interstitialId;
+      this.interstitialId = interstitialId;
       this.bannerId = bannerId; this.childDirected = childDirected;
     }
   }
@@ -36,11 +36,7 @@ namespace com.beltelor.LORVARELGame.Config {
   }
 
   public class RevMobCfg {
-    public readonly string appId;
-    public readonly Rect topRect, bottomRect;
-    public RevMobCfg(string appId, Rect topRect, Rect bottomRect) {
-      this.appId = appId; this.topRect = topRect; this.bottomRect = bottomRect;
-    }
+    public RevMobCfg(string appId, Rect topRect, Rect bottomRect) { }
   }
 
   public class VungleCfg {
@@ -93,9 +89,9 @@ namespace com.beltelor.LORVARELGame.Config {
   }
 
   public class SupersonicCfg {
-    public readonly string appKey, incentivizedName, videoName;
+    public readonly string appKey, incentivizedName;
     public SupersonicCfg(string appKey, string incentivizedName, string videoName) {
-      this.appKey = appKey; this.incentivizedName = incentivizedName; this.videoName = videoName;
+      this.appKey = appKey; this.incentivizedName = incentivizedName;
     }
   }
 

@@ -3,10 +3,10 @@ using com.beltelor.LORVARELLib.Concurrent;
 
 namespace com.beltelor.LORVARELGame.Config {
   public class IAPData {
-    public readonly string publicKey, noAdsSku;
+    public readonly string noAdsSku;
     Future<bool> _noAdsPurchasedOnStart;
 
-    public IAPData(string publicKey, string noAdsSKU) { this.publicKey = publicKey; noAdsSku = noAdsSKU; }
+    public IAPData(string publicKey, string noAdsSKU) { noAdsSku = noAdsSKU; }
 
     /// <summary>Whether billing says the no-ads product is owned; asked once, on first use.</summary>
     public Future<bool> noAdsPurchasedOnStart => _noAdsPurchasedOnStart ?? (_noAdsPurchasedOnStart =

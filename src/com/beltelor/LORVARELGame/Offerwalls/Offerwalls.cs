@@ -15,8 +15,7 @@ namespace com.beltelor.LORVARELGame.Offerwalls {
 
   /// <summary>StartApp's offerwall, on Android only.</summary>
   public class StartAppOfferwall : LORVARELOfferwall {
-    readonly StartAppWrapper ads;
-    StartAppOfferwall(StartAppWrapper ads) { this.ads = ads; }
+    StartAppOfferwall(StartAppWrapper ads) { }
 
     public static Option<LORVARELOfferwall> apply(StartAppCfg.Ids ids) =>
       Application.platform == RuntimePlatform.Android

@@ -9,14 +9,12 @@ namespace com.beltelor.LORVARELLib.Logger.Reporting {
   public static class SentryAPI {
     public struct ApiKeys {
       public readonly string publicKey, secretKey;
-      public ApiKeys(string publicKey, string secretKey) { this.publicKey = publicKey; this.secretKey = secretKey; }
     }
 
     /// <summary>Where events go: the project's store URL and its keys.</summary>
     public class DSN {
       public readonly string reportingUrl;
       public readonly ApiKeys keys;
-      public DSN(string reportingUrl, ApiKeys keys) { this.reportingUrl = reportingUrl; this.keys = keys; }
       public override string ToString() => "DSN(" + reportingUrl + ")";
     }
 
