@@ -77,9 +77,9 @@ namespace Example {
 
     public static bool Tap(string path) {
       var control = Find(path);
-      var tapped = control != null && dfGUIManager.Tap(control);
+      if (control == null || !dfGUIManager.Tap(control)) return false;
       Wait(1);
-      return tapped;
+      return true;
     }
 
     /// <summary>Presses at the first point, moves to the second over half a second, releases.</summary>
@@ -100,9 +100,19 @@ namespace Example {
       Wait(1);
     }
 
-    public static void Gui(string label) {
+    public static bool Gui(string label) {
+      if (!StandIn.guiButtons.Contains(label)) return false;
       StandIn.PressGuiButton(label);
       Wait(0.5f);
+      return true;
+    }
+
+    /// <summary>Delivers a Batch offer of one resource, as the Batch service would.</summary>
+    public static void Offer(string reference, int quantity, string text) {
+      var parameters = new Dictionary<string, string>();
+      if (text != "") parameters["Text"] = text;
+      Batch.StandIn.Deliver(new Batch.Offer("host-offer", new List<Batch.Resource> { new Batch.Resource(reference, quantity) }, parameters));
+      Wait(1);
     }
 
     static string P(Vector3 world) {
@@ -123,16 +133,18 @@ namespace Example {
       return path;
     }
 
-    // A control faded out to nothing (opacity 0 here or above), or moved off the screen, shows nothing.
-    static bool Faded(dfControl c) {
+    // How much of a control is seen: its opacity times its parents', 0 when it is off the screen.
+    static float Seen(dfControl c) {
       var at = Vector3.zero;
+      var opacity = 1f;
       for (var t = c.transform; t != null; t = t.parent) {
         var d = t.GetComponent<dfControl>();
         if (d == null) continue;
-        if (d.Opacity <= 0) return true;
+        opacity *= d.Opacity;
         at += d.RelativePosition;
       }
-      return at.x >= Screen.width || at.x + c.Width < 0 || at.y >= Screen.height || at.y + c.Height < 0;
+      var off = at.x >= Screen.width || at.x + c.Width < 0 || at.y >= Screen.height || at.y + c.Height < 0;
+      return off ? 0 : opacity;
     }
 
     /// <summary>What the screen shows: the screen, its dialogs, its controls, and in a level the slab and the mice.</summary>
@@ -142,13 +154,15 @@ namespace Example {
       sb.AppendLine("screen: " + (screen == null ? "none" : screen.containerName));
       Transform last = null;
       foreach (var c in Shown()) {
-        if (Faded(c)) continue;
+        var seen = Seen(c);
+        if (seen <= 0) continue;
         string what = null;
         if (c is dfLabel l) what = "\"" + l.Text + "\"";
         else if (c is dfButton b) what = "[" + b.Text + "]";
         else if (c is dfSprite s && !string.IsNullOrEmpty(s.SpriteName)) what = "<" + s.SpriteName + ">";
         else if (c is dfProgressBar p) what = p.Value.ToString("0.00", CultureInfo.InvariantCulture);
         if (what == null) continue;
+        if (seen < 0.5f) what += " (dim)";
         if (c == global::Main.overlayText) { sb.AppendLine("  overlay " + what); continue; }
         var container = Container(c);
         if (container != last && (screen == null || container != screen.container.transform))
@@ -157,6 +171,8 @@ namespace Example {
         sb.AppendLine("  " + PathOf(c, container) + " " + what);
       }
       foreach (var label in StandIn.guiButtons) sb.AppendLine("  gui [" + label + "]");
+      foreach (var finger in UnityEngine.Object.FindObjectsOfType<FollowTarget>())
+        if (finger.name.StartsWith("finger") && finger.target) sb.AppendLine("  finger points at " + finger.target.name.Replace("(Clone)", ""));
       if (Camera.main != null && Camera.main.enabled) {
         foreach (var edge in UnityEngine.Object.FindObjectsOfType<EdgeCollider2D>()) {
           var kind = edge.gameObject.layer == Layer.OBSTACLES ? "obstacle" : edge.GetComponent<MeshFilter>() != null ? "slab" : null;
@@ -171,6 +187,15 @@ namespace Example {
       return sb.ToString();
     }
 
+    const string usage = "commands: tap NAME, swipe X1 Y1 X2 Y2, back, gui LABEL, offer REFERENCE QUANTITY [TEXT], wait SECONDS, quit";
+
+    // The numbers of a command's argument, or null unless there are count of them.
+    static float[] Numbers(string arg, int count) {
+      var n = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries)
+        .Select(a => float.TryParse(a, NumberStyles.Float, CultureInfo.InvariantCulture, out var v) ? v : float.NaN).ToArray();
+      return n.Length == count && !n.Any(float.IsNaN) ? n : null;
+    }
+
     /// <summary>Runs the text device: one command a line, the screen printed after each.</summary>
     public static void Run(TextReader input, TextWriter output) {
       output.Write(Describe());
@@ -178,22 +203,28 @@ namespace Example {
       while (!StandIn.quit && (line = input.ReadLine()) != null) {
         var words = line.Trim().Split(' ', 2);
         var arg = words.Length > 1 ? words[1] : "";
+        string refused = null;
         switch (words[0]) {
-          case "tap":
-            if (!Tap(arg)) { output.WriteLine("no shown control " + arg); continue; }
-            break;
+          case "tap": if (!Tap(arg)) refused = "no shown control " + arg; break;
           case "swipe":
-            var n = arg.Split(' ').Select(a => float.Parse(a, CultureInfo.InvariantCulture)).ToArray();
-            Swipe(new Vector2(n[0], n[1]), new Vector2(n[2], n[3]));
+            var n = Numbers(arg, 4);
+            if (n == null) refused = usage; else Swipe(new Vector2(n[0], n[1]), new Vector2(n[2], n[3]));
             break;
           case "back": Back(); break;
-          case "gui": Gui(arg); break;
-          case "wait": Wait(float.Parse(arg, CultureInfo.InvariantCulture)); break;
+          case "gui": if (!Gui(arg)) refused = "no gui button " + arg; break;
+          case "offer":
+            var o = arg.Split(' ', 3);
+            if (o.Length < 2 || !int.TryParse(o[1], out var quantity)) refused = usage; else Offer(o[0], quantity, o.Length > 2 ? o[2] : "");
+            break;
+          case "wait":
+            var w = Numbers(arg, 1);
+            if (w == null) refused = usage; else Wait(w[0]);
+            break;
           case "quit": return;
           case "": continue;
-          default: output.WriteLine("commands: tap NAME, swipe X1 Y1 X2 Y2, back, gui LABEL, wait SECONDS, quit"); continue;
+          default: refused = usage; break;
         }
-        output.Write(StandIn.quit ? "the game quit\n" : Describe());
+        output.Write(refused != null ? refused + "\n" : StandIn.quit ? "the game quit\n" : Describe());
       }
     }
   }

@@ -318,7 +318,7 @@ public class Main : UnityEngine.MonoBehaviour {
 
 	void ToStory() {
 		camera.enabled = false;
-		sm.ShowScreen(() => sm.GetScreen<StoryScreen>().Init(() => { stats.seenStory = true; ToLevelSelect(1); }));
+		sm.ShowScreen(() => sm.GetScreen<StoryScreen>().Init(() => { stats.seenStory = true; stats.SaveState(); ToLevelSelect(1); }));
 	}
 
 	void ToGame(int world, int level) {

@@ -179,8 +179,14 @@ namespace Tests {
 			var game = Play(1, 1);
 			var b = Bounds(game);
 			var mouse = Mice()[0];
+			AudioSource.StandInLog.Clear();
 			Swipe(game, new Vector2(b[0].x - 0.8f, mouse.y), new Vector2(b[1].x + 0.8f, mouse.y));
 			AssertRefused(game);
+			// The mice laugh, then the level starts again.
+			Assert.Contains("cartoon_mouse_laughter_version_2", AudioSource.StandInLog);
+			Example.Host.Wait(1.5f);
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<Mouse>(), m => m.GetComponent<Rigidbody2D>() != null);
+			Assert.Equal(0, game.cuts);
 		}
 
 		[Fact]

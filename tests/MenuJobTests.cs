@@ -78,7 +78,7 @@ namespace Tests {
       Assert.Equal("story_1", Sprite("Display"));
       Host.Tap("Back");
       Assert.Equal("LevelSelectScreen", screen);
-      Assert.True(stats.seenStory);
+      Assert.True(new Stats().seenStory); // saved
       Assert.Equal(15, Enumerable.Range(1, 15).Count(l => Text("Levels panel/" + l + "/Text") == l.ToString()));
       Host.Tap("Levels panel/2");
       Assert.Equal("LevelSelectScreen", screen);
@@ -159,7 +159,16 @@ namespace Tests {
         Settings.SEED = true;
         Host.Build(StandIn.dataPath);
         Assert.False(Settings.SEED);
+        Assert.Equal(640 - 200 - 20, global::Main.root.Find("Rate").RelativePosition.x); // game.GUI: Rate 20 from the right
       } finally { Settings.SEED = seed; }
+    }
+
+    [Fact]
+    public void NoAdsPurchase_RefusedByBilling_AdsStayOn() {
+      var game = LORVARELGame.instance;
+      Assert.True(game.purchaseNoAds("StartScreen"));
+      Host.Wait(1);
+      Assert.True(game.adsShown);
     }
 
     class Worker : OtherThreadExecutor<int> {
