@@ -17,14 +17,14 @@ namespace UnityEngine {
     public static bool isEditor => false;
     public static string streamingAssetsPath => StandIn.streamingAssetsPath;
     public static void OpenURL(string url) { StandIn.openedUrls.Add(url); Console.WriteLine("OpenURL: " + url); }
-    public static void Quit() { StandIn.quit = true; MonoBehaviour.Broadcast("OnApplicationQuit", null, false); }
+    public static void Quit() { StandIn.quit = true; MonoBehaviour.Broadcast("OnApplicationQuit", null, false); PlayerPrefs.Save(); }
 
     public delegate void LogCallback(string condition, string stackTrace, LogType type);
     public static event LogCallback logMessageReceived;
     internal static void Log(string text, string stack, LogType type) => logMessageReceived?.Invoke(text, stack, type);
   }
 
-  // Kept in one JSON file under StandIn.dataPath, written on every change.
+  // Kept in one JSON file under StandIn.dataPath, written by Save (and when the app quits).
   public static class PlayerPrefs {
     static Dictionary<string, string[]> prefs; // key -> [kind i/s, value]
     static string loadedFrom;
@@ -38,7 +38,7 @@ namespace UnityEngine {
         return prefs;
       }
     }
-    static void Set(string key, string kind, string value) { P[key] = new[] { kind, value }; Save(); }
+    static void Set(string key, string kind, string value) { P[key] = new[] { kind, value }; }
     static string Get(string key, string kind) => P.TryGetValue(key, out var v) && v[0] == kind ? v[1] : null;
     public static void SetInt(string key, int value) => Set(key, "i", value.ToString(CultureInfo.InvariantCulture));
     public static void SetString(string key, string value) => Set(key, "s", value);
