@@ -38,8 +38,7 @@ public class Triangulator {
 
 	float Turn(List<int> v, int i) {
 		int n = v.Count;
-		Vector2 a = points[v[(i + n - 1) % n]], b = points[v[i]], c = points[v[(i + 1) % n]];
-		return (b.x - a.x) * (c.y - b.y) - (b.y - a.y) * (c.x - b.x);
+		return Side(points[v[(i + n - 1) % n]], points[v[i]], points[v[(i + 1) % n]]);
 	}
 
 	bool IsEar(List<int> v, int i) {

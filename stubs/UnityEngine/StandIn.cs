@@ -13,8 +13,7 @@ namespace UnityEngine {
     public static List<string> openedUrls = new List<string>();
     public static List<string> guiButtons = new List<string>();
     public static string streamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-    static string _resources = Path.Combine(AppContext.BaseDirectory, "Resources");
-    public static string resourcesPath { get => _resources; }
+    public static string resourcesPath { get; } = Path.Combine(AppContext.BaseDirectory, "Resources");
     // The folder of the PlayerPrefs file (reloaded when this changes).
     public static string dataPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "PersistentData");
 

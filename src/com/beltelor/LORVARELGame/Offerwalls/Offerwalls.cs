@@ -13,13 +13,13 @@ namespace com.beltelor.LORVARELGame.Offerwalls {
     public static readonly NoOpOfferwall instance = new NoOpOfferwall();
   }
 
-  /// <summary>StartApp's offerwall, on Android only.</summary>
+  /// <summary>StartApp's offerwall, on Android only: making it sets the StartApp SDK up.</summary>
   public class StartAppOfferwall : LORVARELOfferwall {
-    StartAppOfferwall(StartAppWrapper ads) { }
+    StartAppOfferwall(StartAppCfg.Ids ids) { new StartAppWrapper(ids.appId, ids.developerId, false); }
 
     public static Option<LORVARELOfferwall> apply(StartAppCfg.Ids ids) =>
       Application.platform == RuntimePlatform.Android
-      ? F.some<LORVARELOfferwall>(new StartAppOfferwall(new StartAppWrapper(ids.appId, ids.developerId, false)))
+      ? F.some<LORVARELOfferwall>(new StartAppOfferwall(ids))
       : F.none<LORVARELOfferwall>();
   }
 }
