@@ -65,9 +65,10 @@ namespace Example {
     public static dfControl Find(string path) {
       var names = path.Split('/');
       return Shown().FirstOrDefault(c => {
-        var t = c.transform;
-        for (var i = names.Length - 1; i >= 0; i--) {
-          while (t != null && t.name != names[i]) { if (i == names.Length - 1) return false; t = t.parent; }
+        if (c.name != names[names.Length - 1]) return false;
+        var t = c.transform.parent;
+        for (var i = names.Length - 2; i >= 0; i--) {
+          while (t != null && t.name != names[i]) t = t.parent;
           if (t == null) return false;
           t = t.parent;
         }
@@ -129,7 +130,8 @@ namespace Example {
 
     static string PathOf(dfControl c, Transform container) {
       var path = c.name;
-      for (var t = c.transform; t != container; t = t.parent) if (t.parent != container) path = t.parent.name + "/" + path;
+      if (c.transform != container)
+        for (var t = c.transform.parent; t != container; t = t.parent) path = t.name + "/" + path;
       return path;
     }
 
