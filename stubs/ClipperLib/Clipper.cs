@@ -57,7 +57,7 @@ namespace ClipperLib {
     public ClipperOffset(double MiterLimit = 2.0, double ArcTolerance = 0.25) { offset = new C2.ClipperOffset(MiterLimit, ArcTolerance); }
 
     public void AddPath(List<IntPoint> path, JoinType joinType, EndType endType) {
-      var join = joinType == JoinType.jtSquare ? C2.JoinType.Square : joinType == JoinType.jtRound ? C2.JoinType.Round : C2.JoinType.Miter;
+      var join = joinType == JoinType.jtSquare ? C2.JoinType.Square : C2.JoinType.Round;
       offset.AddPath(Clipper.ToPath(path), join, (C2.EndType)endType);
     }
 
