@@ -24,16 +24,8 @@ namespace Tests {
       AdNetwork.Smaato, AdNetwork.SuperAwesome
     };
 
-    // Runs frames until the future completes.
-    static Try<A> Run<A>(Future<A> f) {
-      var r = F.none<Try<A>>();
-      f.onComplete(t => r = F.some(t));
-      for (var i = 0; i < 600 && r.isEmpty; i++) StandIn.Frame();
-      return r.get;
-    }
-
     static A Value<A>(Future<A> f) {
-      var t = Run(f);
+      var t = Frames.Run(f, 600);
       Assert.True(t.isSuccess, t.ToString());
       return f.pureValue.get;
     }
@@ -82,7 +74,7 @@ namespace Tests {
 
     [Fact]
     public void ShippedConfig_IsRead_WithCountryDashesWhenGeocodingFails() {
-      Assert.False(Run(LORVARELConfig.geocode("http://1.geoip.example/csv", 0.5f)).isSuccess);
+      Assert.False(Frames.Run(LORVARELConfig.geocode("http://1.geoip.example/csv", 0.5f), 600).isSuccess);
 
       var cfg = Value(Apply());
       Assert.IsType<AdsEnabledWhen.IfNotPurchased>(cfg.adsEnabledWhen);
@@ -104,9 +96,9 @@ namespace Tests {
 
     [Fact]
     public void Config_FailsOnMissingKeyOrUnknownEnumString() {
-      var missing = Run(Apply(j => j["ads"]["vungle"].AsObject().Remove("app-id")));
+      var missing = Frames.Run(Apply(j => j["ads"]["vungle"].AsObject().Remove("app-id")), 600);
       Assert.Contains("ads.vungle.app-id", missing.exception?.Message);
-      var unknown = Run(Apply(j => j["ads"]["banner"]["type"] = "middle"));
+      var unknown = Frames.Run(Apply(j => j["ads"]["banner"]["type"] = "middle"), 600);
       Assert.Contains("middle", unknown.exception?.Message);
     }
 

@@ -12,14 +12,6 @@ using Xunit;
 
 namespace Tests {
   public class LibTests {
-    static Try<A> run<A>(Future<A> f, int maxFrames = 100) {
-      Try<A>? r = null;
-      f.onComplete(t => r = t);
-      for (var i = 0; i < maxFrames && r == null; i++) StandIn.Frame();
-      Assert.True(r.HasValue, "future did not complete");
-      return r.Value;
-    }
-
     static bool done<A>(Future<A> f) { var d = false; f.onComplete(_ => d = true); return d; }
 
     static Exception error<A>(Try<A> t) { Exception e = null; t.voidFold(a => { }, ex => e = ex); return e; }
@@ -28,7 +20,7 @@ namespace Tests {
       StandIn.Reset();
       var path = Path.Combine(Path.GetTempPath(), "libtests-" + Guid.NewGuid() + ".json");
       File.WriteAllText(path, json);
-      return run(Config.apply(new Uri(path).AbsoluteUri, "application/json"));
+      return Frames.Run(Config.apply(new Uri(path).AbsoluteUri, "application/json"), 100);
     }
 
     static IConfig get(Try<IConfig> t) { IConfig c = null; t.voidFold(a => c = a, e => throw e); return c; }
@@ -56,7 +48,7 @@ namespace Tests {
       Assert.Equal(0, mapped);
       Assert.True(f.pureValue.isEmpty);
       Assert.Equal(F.some(5), f.recover(e => F.some(5)).pureValue);
-      Assert.Same(boom, error(run(f.recover(e => F.none<int>()))));
+      Assert.Same(boom, error(Frames.Run(f.recover(e => F.none<int>()), 100)));
     }
 
     [Fact]
@@ -66,7 +58,7 @@ namespace Tests {
       var t = Future.timeout(p, 0.5f, () => new TimeoutException("late"));
       for (var i = 0; i < 25; i++) StandIn.Frame();
       Assert.False(done(t));
-      Assert.IsType<TimeoutException>(error(run(t, 10)));
+      Assert.IsType<TimeoutException>(error(Frames.Run(t, 10)));
 
       var calls = 0;
       var q = new FutureImpl<int>("q");
@@ -93,7 +85,7 @@ namespace Tests {
       gs[0].completeFailure(new Exception("x"));
       Assert.False(done(r2));
       gs[1].completeFailure(last);
-      Assert.Same(last, error(run(r2)));
+      Assert.Same(last, error(Frames.Run(r2, 100)));
     }
 
     [Fact]
@@ -135,7 +127,7 @@ namespace Tests {
       Assert.Contains("a.s", Assert.Throws<Config.ConfigError>(() => c.optInt("a.s")).Message);
       Assert.Contains("a.f", Assert.Throws<Config.ConfigError>(() => c.getSubConfig("a").getInt("f")).Message);
       Assert.IsType<Config.ParsingError>(error(config("{not json")));
-      var missing = run(Config.apply("file:///nonexistent/libtests.json", "application/json"));
+      var missing = Frames.Run(Config.apply("file:///nonexistent/libtests.json", "application/json"), 100);
       Assert.NotNull(error(missing));
       Assert.IsNotType<Config.ParsingError>(error(missing));
     }
