@@ -33,8 +33,8 @@ public class Sounds : MonoBehaviour {
 
 	public static void PlaySound(string path) {
 		var s = Get();
-		s.Update();
-		if (!s.stats.muted) s.effects.PlayOneShot(Resources.Load<AudioClip>(path));
+		s.Update(); // a muted source plays nothing
+		s.effects.PlayOneShot(Resources.Load<AudioClip>(path));
 	}
 
 	/// <summary>
