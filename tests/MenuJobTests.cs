@@ -173,8 +173,10 @@ namespace Tests {
 
     class Worker : OtherThreadExecutor<int> {
       public Exception error;
+      public int value = 42, delayMs;
       public void execute(Act<int> onSuccess, Act<Exception> onError) {
-        new Thread(() => { if (error != null) onError(error); else onSuccess(42); }).Start();
+        var (error, value, delayMs) = (this.error, this.value, this.delayMs);
+        new Thread(() => { Thread.Sleep(delayMs); if (error != null) onError(error); else onSuccess(value); }).Start();
       }
     }
 
@@ -183,7 +185,16 @@ namespace Tests {
       Assert.Equal("ccc", MoreEnumerable.MaxBy(new[] { "a", "ccc", "bb", "ddd" }, s => s.Length));
 
       Assert.Equal(42, new SyncOtherThreadOp<int>(new Worker()).execute());
-      Assert.Throws<InvalidOperationException>(() => new SyncOtherThreadOp<int>(new Worker { error = new InvalidOperationException() }).execute());
+      var worker = new Worker { error = new InvalidOperationException() };
+      var op = new SyncOtherThreadOp<int>(worker, 400);
+      Assert.Throws<InvalidOperationException>(() => op.execute());
+      worker.error = null;
+      Assert.Equal(42, op.execute());
+      // A call that outlasts its timeout fails, and its late answer doesn't end the next call.
+      worker.value = 1; worker.delayMs = 500;
+      Assert.Throws<TimeoutException>(() => op.execute());
+      worker.value = 42; worker.delayMs = 250;
+      Assert.Equal(42, op.execute());
 
       var off = DFGuiUtil.disable();
       Assert.False(Host.Tap("Play"));

@@ -8,6 +8,7 @@ namespace Assets.Vendor.LORVARELLib.Concurrent {
     private readonly OtherThreadExecutor<A> executor;
     private Exception completedException = null;
     private A result;
+    private int calls;
 
     public SyncOtherThreadOp(OtherThreadExecutor<A> executor, int timeoutMs=1000) {
       this.executor = executor;
@@ -15,14 +16,20 @@ namespace Assets.Vendor.LORVARELLib.Concurrent {
     }
 
     public A execute() {
+      // A callback of an earlier, timed out call is ignored.
+      var call = ++calls;
+      completedException = null;
+      evt.Reset();
       executor.execute(a => {
+        if (call != calls) return;
         result = a;
         evt.Set();
       }, err => {
+        if (call != calls) return;
         completedException = err;
         evt.Set();
       });
-      evt.WaitOne(timeoutMs);
+      if (!evt.WaitOne(timeoutMs)) throw new TimeoutException($"Other thread operation took longer than {timeoutMs}ms");
       if (completedException != null) throw completedException;
       return result;
     }
