@@ -22,6 +22,8 @@ public class LorvarelAdsImpl : LORVARELAds {
 
   public bool suicided { get; private set; }
   bool midGameInterstitialsRunning;
+  // Each start makes a new loop; an older loop still waiting ends instead of going on beside it.
+  int midGameInterstitialsLoop;
   public bool interstitialShowing { get; private set; }
 
   int lastManualInterstitial;
@@ -248,7 +250,7 @@ public class LorvarelAdsImpl : LORVARELAds {
     if (spamLog && Log.isDebug) Log.rdebug("Trying to select Ad Network for {0}.".fmt(purpose));
     // The enumerator is a field shared across calls, so each call resumes the rotation where the
     // previous one stopped rather than restarting at the first network.
-    while(ret.isEmpty && networks.MoveNext() && tries < maxTries) {
+    while(ret.isEmpty && tries < maxTries && networks.MoveNext()) {
       tries++;
       var network = networks.Current;
       if (spamLog && Log.isDebug) Log.rdebug("Ad Network selection try {0} for {1}: {2}".fmt(tries, purpose, network));
@@ -318,16 +320,17 @@ public class LorvarelAdsImpl : LORVARELAds {
     var counter = 1f;
     // Unity runs a coroutine synchronously up to its first yield, so the flag is already set when
     // startMidgameInterstitials returns.
+    var loop = ++midGameInterstitialsLoop;
     midGameInterstitialsRunning = true;
-    while (midGameInterstitialsRunning) {
+    while (midGameInterstitialsRunning && loop == midGameInterstitialsLoop) {
       // Waits grow linearly with the counter up to maxPeriodS. With periodS 60 and
       // counterMultiplier 1.5 the waits are 90, 180, 270 and so on until the cap.
       var wait = Math.Min(mg.periodS * counter * mg.counterMultiplier, mg.maxPeriodS);
       if (Log.isDebug) Log.rdebug("Waiting for midgame interstitial: wait={0} counter={1}".fmt(wait, counter));
       yield return new WaitForSeconds(wait);
-      // Re-check after the wait, because stopMidgameInterstitials may have been called while
-      // waiting. The counter then stays as it was.
-      if (midGameInterstitialsRunning) {
+      // Re-check after the wait, because stopMidgameInterstitials (and a new start) may have been
+      // called while waiting. The counter then stays as it was.
+      if (midGameInterstitialsRunning && loop == midGameInterstitialsLoop) {
         if (Log.isDebug) Log.rdebug("Showing midgame interstitial: counter={0}".fmt(counter));
         showInterstitialImpl();
         counter++;

@@ -149,6 +149,25 @@ namespace Tests {
     }
 
     [Fact]
+    public void Ads_MidgameInterstitials_StopThenStartRunsOneLoop() {
+      var ads = Ads(0, 0, j => j["ads"]["interstitials"]["mid-game"] = new JsonObject {
+        ["period-s"] = 2, ["max-period-s"] = 2, ["counter-multiplier"] = 1
+      });
+      var shown = new System.Collections.Generic.List<int>();
+      Action<string> count = e => { if (e == "DISPLAYEDINTER") shown.Add((int) Math.Round(Time.time)); };
+      AppLovin.onAppLovinEventReceived += count;
+      try {
+        Assert.True(ads.startMidgameInterstitials());
+        Until(0.5f);
+        ads.stopMidgameInterstitials();
+        Until(1);
+        Assert.True(ads.startMidgameInterstitials());
+        Until(5.5f);
+        Assert.Equal(new[] { 3, 5 }, shown); // every 2 s from the second start only
+      } finally { AppLovin.onAppLovinEventReceived -= count; }
+    }
+
+    [Fact]
     public void Ads_Suicide_StopsEveryShow() {
       var ads = Ads(0, 0, j => j["ads"]["banner"]["services"] = Services("admob:1"));
       Until(1);
