@@ -149,8 +149,8 @@ public static class Helpers {
   }
   
   /// <summary>
-  /// Each "game.GUI" entry needs a "path" and a "rect" section. A path that finds no control ends
-  /// the whole loop, so later entries are not applied.
+  /// Each "game.GUI" entry needs a "path" and a "rect" section. An entry whose path finds no
+  /// control is skipped.
   /// </summary>
   public static void GUIConfig(dfControl root) {
     com.beltelor.LORVARELGame.LORVARELGame.instance.configuration.onSuccess(cfg => {
@@ -160,7 +160,7 @@ public static class Helpers {
           var subconfig = c[i];
           var path = subconfig.getString("path");
           var control = GetControlByPath(root, path);
-          if (control == null) return;
+          if (control == null) continue;
           var rect = subconfig.getSubConfig("rect");
           RectConfig(control, rect);
         }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 using UnityEngine;
@@ -55,8 +56,8 @@ public class LevelReader {
       // The type is the image file name without folder or extension, so "img/mouse.png" gives
       // "mouse".
       string type = enemy.Attributes["xlink:href"].Value.Split('/').Last().Split('\\').Last().Split('.').First();
-      float x = float.Parse(enemy.Attributes["x"].Value) + float.Parse(enemy.Attributes["width"].Value) / 2;
-      float y = float.Parse(enemy.Attributes["y"].Value) + float.Parse(enemy.Attributes["height"].Value) / 2;
+      float x = float.Parse(enemy.Attributes["x"].Value, CultureInfo.InvariantCulture) + float.Parse(enemy.Attributes["width"].Value, CultureInfo.InvariantCulture) / 2;
+      float y = float.Parse(enemy.Attributes["y"].Value, CultureInfo.InvariantCulture) + float.Parse(enemy.Attributes["height"].Value, CultureInfo.InvariantCulture) / 2;
       // Y is negated to match the flip applied in PathToVectors.
       Vector2 pos = new Vector2(x, -y);
       pos = (pos - min) * scale;
@@ -72,16 +73,16 @@ public class LevelReader {
     var points = new List<Vector2>();
     foreach (string ct in dPath) {
       // Single-character tokens are commands. Lowercase ones switch to relative coordinates, which
-      // are added to the previous point.
+      // are added to the previous point, absolute or relative.
       if (ct.Length == 1) {
         isLocal = ct.ToLower().Equals(ct);
       } else {
-        List<float> floats = ct.Split(',').Select(f => float.Parse(f)).ToList();
+        List<float> floats = ct.Split(',').Select(f => float.Parse(f, CultureInfo.InvariantCulture)).ToList();
         Vector2 thisPos = new Vector2(floats[0], floats[1]);
         if (isLocal) {
           thisPos = lastPos + thisPos;
-          lastPos = thisPos;
         }
+        lastPos = thisPos;
         points.Add(new Vector2(thisPos.x, -thisPos.y));
       }
     }

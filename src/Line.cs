@@ -41,7 +41,13 @@ public class Line : MonoBehaviour {
     }
     int[] tris = new int[segments*2*3];
     for (int i = 0; i < segments; ++i) {
+      // Two clockwise triangles a quad, Unity's front face.
       tris[i*6+0] = i*4;
+      tris[i*6+1] = i*4 + 2;
+      tris[i*6+2] = i*4 + 1;
+      tris[i*6+3] = i*4;
+      tris[i*6+4] = i*4 + 3;
+      tris[i*6+5] = i*4 + 2;
     }
     mesh.Clear();
     mesh.vertices = verteces;

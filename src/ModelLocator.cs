@@ -27,6 +27,7 @@ public static T GetModelInstance<T>() {
 public static void Cleanup() 
 {
 	Debug.Log( "ModelLocator::cleanup" );
+	if (m_instances == null) return;
 	foreach(KeyValuePair<Type, object> obj in m_instances) {
 		if(obj.Value is IDisposable) {
 			(obj.Value as IDisposable).Dispose();

@@ -179,6 +179,8 @@ public class Mouse : MonoBehaviour
 
 	void OnCollisionEnter2D (Collision2D col)
 	{
+		// A mouse stopped for a turn or jump stays stopped.
+		if (velocity.magnitude < 0.00001f) return;
 		Vector3 normal = col.contacts [0].normal;
 		Vector3 vel = velocity.normalized;
 		
@@ -362,6 +364,7 @@ public class Mouse : MonoBehaviour
 	}
 	
 	public void CatEscape () {
+		StopAllCoroutines ();
 		disabled = true;
 		// Removing the body keeps physics from fighting the tween; disabled stops Update and
 		// FixedUpdate from reading it.

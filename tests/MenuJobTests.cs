@@ -149,6 +149,18 @@ namespace Tests {
       Assert.Null(Host.Find("BatchGiftAllItems(Clone)/Text"));
       Host.Back();
       Assert.Equal("All for you", Text("BatchGiftAllItems(Clone)/Text"));
+      Host.Back();
+
+      // A dialog closed with Yes, custom or plain, opens the one queued behind it.
+      var yes = 0;
+      global::Main.sm.currentScreen.CustomDialogBox("DialogWithRestore", () => yes++);
+      global::Main.sm.currentScreen.DialogBox("Do you like the game?", () => yes++);
+      var last = global::Main.sm.currentScreen.CustomDialogBox("BatchGiftAllItems");
+      Host.Tap("Yes");
+      AssertDialog("Do you like the game?");
+      Host.Tap("Yes");
+      Assert.True(last.pureValue.isDefined);
+      Assert.Equal(2, yes);
     }
 
     [Fact]

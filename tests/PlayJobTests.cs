@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using Example;
 using UnityEngine;
@@ -104,9 +105,21 @@ namespace Tests {
       Assert.Equal(1, PlayerPrefs.GetInt("rate.calls"));
       Assert.DoesNotContain(Host.Shown(), c => c.name.StartsWith("Dialog"));
 
-      Assert.True(Host.Tap("Win Screen/Next"));
+      // 1-2's outline mixes absolute and relative points and has decimals, read the same under a
+      // decimal comma.
+      var culture = CultureInfo.CurrentCulture;
+      var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+      comma.NumberFormat.NumberDecimalSeparator = ",";
+      comma.NumberFormat.NumberGroupSeparator = ".";
+      try {
+        CultureInfo.CurrentCulture = comma;
+        Assert.True(Host.Tap("Win Screen/Next"));
+      } finally { CultureInfo.CurrentCulture = culture; }
       Assert.False(Shown("Win Screen/Next"));
       Assert.Equal(6, Slab.Length); // the 1-2 pentagon
+      float w = Slab.Max(v => v.x) - Slab.Min(v => v.x), h = Slab.Max(v => v.y) - Slab.Min(v => v.y);
+      Assert.Equal((520 * 560 + 520 * 200 / 2f) / (520 * 760), game.startArea / (w * h), 3);
+      Assert.True(game.ContainsPoint(Mice[0].transform.localPosition));
       Assert.Equal(0, game.cuts);
       Assert.Equal("Slice the Cheese!!!", Main.overlayText.Text);
       Assert.Equal(1f, Time.timeScale);
@@ -219,6 +232,8 @@ namespace Tests {
       return f.Length == 0 ? null : f.Single().target.name;
     }
 
+    static int Holes() { return UnityEngine.Object.FindObjectsOfType<FollowTarget>().Count(t => t.name.StartsWith("hole")); }
+
     [Fact]
     public void GuidedGiftsOn21And22() {
       DebugSettings("Unlock all");
@@ -237,6 +252,7 @@ namespace Tests {
       Assert.Equal(0.5f, Mice[0].speedScale);
       Assert.True(Host.Find("Powers").Position.x < 0);
       Assert.Null(Pointed());
+      Assert.Equal(0, Holes());
       Host.Tap("Pause"); // the guide is over
       Assert.True(Shown("Pause Screen/Resume"));
       Host.Tap("Pause Screen/Menu");
@@ -258,6 +274,7 @@ namespace Tests {
       Assert.Contains("c", AudioSource.StandInLog); // the coins sound
       Assert.True(Host.Tap("Back"));
       Assert.False(Shown("Current coins"));
+      Assert.Equal(0, Holes());
       Assert.True(Shown("Pause") && Main.camera.enabled);
       Assert.Equal("GameScreen", screen);
     }

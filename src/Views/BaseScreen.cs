@@ -130,6 +130,8 @@ namespace Views {
 				dialogActive = false;
 				GameObject.Destroy(modal.gameObject);
 				onYes();
+				// The next queued dialog opens, unless onYes opened one of its own.
+				if (!dialogActive && dialogBoxQueue.Count > 0) dialogBoxQueue.Dequeue()();
 			};
 			dialogNoInternal = () => {
 				dialogActive = false;
@@ -174,6 +176,7 @@ namespace Views {
                     dialogActive = false;
                     GameObject.Destroy(modal.gameObject);
                     onYes();
+                    if (!dialogActive && dialogBoxQueue.Count > 0) dialogBoxQueue.Dequeue()();
                 };
             }
 

@@ -371,6 +371,7 @@ namespace Views {
 				}
 				
 				Object.Destroy(fingerObject);
+				Object.Destroy(holeObject);
 				
 				forceUseGift = false;
 				fingerObject = null;
@@ -496,7 +497,7 @@ namespace Views {
 			stats.LevelComplete(world, level, game.cuts, out stars, out maxSlices, out maxCoins);
 
 			winScreen.enabled = true;
-			AspectRatioResizer.RecalculateRecursive(pauseScreen.gameObject);
+			AspectRatioResizer.RecalculateRecursive(winScreen.gameObject);
 
 			winScreen.Find<dfLabel>("Coins").Text = maxCoins.ToString();
 			winScreen.Find<dfLabel>("Slice count").Text = game.cuts.ToString();
