@@ -66,6 +66,9 @@ public class Game {
 		mouseSoundTime = new TimeInterval(-1000f, 4f, 7f);
 		mouseToy = null;
 		catToy = null;
+		// Clear stops the power coroutines, so their state starts over too.
+		isSlow = false;
+		smallTime = 0;
 		polygon = new GameObject();
 		polygon.AddComponent<MeshRenderer>();
 		MeshFilter meshFilter = (MeshFilter)polygon.AddComponent(typeof(MeshFilter));

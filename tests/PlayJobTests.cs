@@ -195,6 +195,7 @@ namespace Tests {
       DebugSettings("Unlock all", "10000 coins");
       for (int i = 1; i <= 6; i++) stats.buyPowerup(i); // as bought in the shop
       stats.buyPowerup(3);
+      stats.buyPowerup(1);
       stats.SaveState();
 
       StartLevel(1, 7); // two mice
@@ -214,6 +215,10 @@ namespace Tests {
       Host.Wait(3);
       Assert.True(UsePower(1)); // slow_time_extra
       Assert.Equal(0.2f, Mice[0].speedScale);
+      // A restart ends the slowdown, so slow time can be used again at once.
+      Host.Tap("Pause");
+      Host.Tap("Pause Screen/Restart");
+      Assert.True(UsePower(0));
 
       Host.Tap("Pause");
       Host.Tap("Pause Screen/Menu");
