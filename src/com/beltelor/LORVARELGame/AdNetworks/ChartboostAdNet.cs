@@ -14,26 +14,26 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 
       // A rewarded video is watched once completed, not if dismissed first.
       var video = new RewardedVideo();
-      ChartboostAds.didCompleteRewardedVideo += _ => video.finish(true);
-      ChartboostAds.didDismissRewardedVideo += () => video.finish(false);
-      ChartboostAds.init(config.chartboost.appId, config.chartboost.appSignature);
-      if (incentivizedEnabled) ChartboostAds.cacheRewardedVideo();
+      Chartboost.didCompleteRewardedVideo += _ => video.finish(true);
+      Chartboost.didDismissRewardedVideo += () => video.finish(false);
+      Chartboost.init(config.chartboost.appId, config.chartboost.appSignature);
+      if (incentivizedEnabled) Chartboost.cacheRewardedVideo();
 
       var interstitials = interstitialsEnabled.opt(() => new InterstitialFns(
-        refresh: () => { if (!ChartboostAds.hasInterstitial()) ChartboostAds.cacheInterstitial(); },
+        refresh: () => { if (!Chartboost.hasInterstitial()) Chartboost.cacheInterstitial(); },
         show: () => {
-          if (!ChartboostAds.hasInterstitial()) return false;
-          ChartboostAds.showInterstitial();
+          if (!Chartboost.hasInterstitial()) return false;
+          Chartboost.showInterstitial();
           return true;
         }
       ));
       var incentivized = incentivizedEnabled.opt(() => new IncentivizedFns(
-        hasIncentivizedFn: ChartboostAds.hasRewardedVideo,
+        hasIncentivizedFn: Chartboost.hasRewardedVideo,
         showFn: () => {
           var f = video.start("ChartboostIncentivized");
-          ChartboostAds.showRewardedVideo();
+          Chartboost.showRewardedVideo();
           // The next video is cached at once, to be ready for the next check.
-          ChartboostAds.cacheRewardedVideo();
+          Chartboost.cacheRewardedVideo();
           return f;
         }
       ));
