@@ -330,7 +330,7 @@ public class Main : UnityEngine.MonoBehaviour {
 	void NextLevel(int world, int level) {
 		level++;
 
-		if (level <= 15) {
+		if (level <= Stats.LEVELS) {
 			GameScreen gs = sm.GetScreen<GameScreen>();
 			gs.DeInit();
 			gs.Init(() => ToLevelSelect(world), world, level, () => NextLevel(world, level));

@@ -126,7 +126,7 @@ public class Mouse : MonoBehaviour
 				// so it never lands on one.
 				if (!OverlapsWithObstacles ()) {
 					isJumping = false;
-					gameObject.layer = 8;
+					gameObject.layer = Layer.MOBS;
 					RecalculateScale ();
 					animator.Play("Walk");
 				}
@@ -302,7 +302,7 @@ public class Mouse : MonoBehaviour
 		Sounds.PlaySound("mouse sounds/comedy_twang_or_spring_5");
 		SetVelocity(Geometry.AngleToVector(newTarget));
 		isJumping = true;
-		gameObject.layer = 9;
+		gameObject.layer = Layer.FLYING;
 		RecalculateScale ();
 		
 		jumpTime = Time.time;

@@ -338,10 +338,10 @@ namespace Views {
 			
 			if (forceUseGift) {
 				forceUseGiftState = 1;
-				// Layer 11 is set on the finger and its first child so both render the same way.
+				// The GUI layer is set on the finger and its first child so both render the same way.
 				GameObject fingerObject = ResourceLoader.Instantiate("finger", game.polygon);
-				fingerObject.layer = 11;
-				fingerObject.transform.GetChild(0).gameObject.layer = 11;
+				fingerObject.layer = Layer.GUI;
+				fingerObject.transform.GetChild(0).gameObject.layer = Layer.GUI;
 				fingerObject.transform.localScale *= 0.15f;
 				fingerObject.transform.Rotate(Vector3.forward, 50);
 				fingerObject.GetComponentInChildren<Animator>().Play("Point");

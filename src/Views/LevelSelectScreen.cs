@@ -21,7 +21,7 @@ namespace Views {
 			story = this.container.Find("Story");
 			story.Click += (dfControl control, dfMouseEventArgs @event) => storyClick();
 
-			for (int i = 1; i <= 15; i++)
+			for (int i = 1; i <= Stats.LEVELS; i++)
 			{
 				dfControl button;
 
@@ -49,7 +49,7 @@ namespace Views {
 			this.world = world;
 			this.onLevelSelect = onLevelSelect;
 			Main.backgroundTable.GetComponent<Renderer>().material.SetTexture(0, Resources.Load<Texture>("Textures/table_" + Stats.TableColor(world)));
-			for (int i = 1; i <= 15; i++)
+			for (int i = 1; i <= Stats.LEVELS; i++)
 			{
 				dfControl button;
 

@@ -247,8 +247,8 @@ public class ShopScreen : BaseScreen {
 
     var finger = ResourceLoader.Instantiate("finger");
 
-    finger.layer = 11;
-    finger.transform.GetChild(0).gameObject.layer = 11;
+    finger.layer = Layer.GUI;
+    finger.transform.GetChild(0).gameObject.layer = Layer.GUI;
 
     finger.transform.localScale = finger.transform.localScale * 0.15f;
     finger.transform.Rotate(Vector3.forward, 50);

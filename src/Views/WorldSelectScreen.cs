@@ -11,7 +11,7 @@ public class WorldSelectScreen : BaseScreen {
   public WorldSelectScreen () : base ("WorldSelectScreen") {
     var panel = container.Find<dfControl>("Scroll Panel");
 
-    for (int i = 1; i <= 6; i++) {
+    for (int i = 1; i <= Stats.WORLDS; i++) {
       var control = ResourceLoader.Instantiate("Views/WorldButton").GetComponent<dfControl>();
       control.name = i.ToString();
       panel.AddControl(control);
@@ -30,7 +30,7 @@ public class WorldSelectScreen : BaseScreen {
     var tot = stats.TotalStars();
 
     this.onWorldlSelect = onWorldlSelect;
-    for (int i = 1; i <= 6; i ++ ){
+    for (int i = 1; i <= Stats.WORLDS; i ++ ){
       var control = worlds[i - 1];
       var stars = stats.GetWorldStars(i);
 
