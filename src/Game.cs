@@ -71,7 +71,7 @@ public class Game {
 		smallTime = 0;
 		polygon = new GameObject();
 		polygon.AddComponent<MeshRenderer>();
-		MeshFilter meshFilter = (MeshFilter)polygon.AddComponent(typeof(MeshFilter));
+		MeshFilter meshFilter = polygon.AddComponent<MeshFilter>();
 		meshFilter.mesh = mesh;
 
 		shadow = new GameObject ();
@@ -308,12 +308,10 @@ public class Game {
 		
 		Ray ray = camera.ScreenPointToRay (Input.mousePosition);
 		float enter;
-		Vector3 clickedPoint;
 		Vector3 hitPoint;
 		if (plane.Raycast(ray, out enter)) {
 			//Get the point that is clicked
-			clickedPoint = ray.GetPoint(enter);
-			hitPoint = clickedPoint;
+			hitPoint = ray.GetPoint(enter);
 			Debug.DrawRay(ray.origin, ray.direction * enter, Color.green);
 		}
 		else {

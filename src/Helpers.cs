@@ -96,11 +96,9 @@ public static class Helpers {
   }
 
   public static Vector2 getParentSize(dfControl owner) {
-    var dfControl = owner.Parent;
-    if (dfControl != null) return dfControl.Size;
-    var dfGUIManager = owner.GetManager();
-    var screenSize = dfGUIManager.GetScreenSize();
-    return screenSize;
+    var parent = owner.Parent;
+    if (parent != null) return parent.Size;
+    return owner.GetManager().GetScreenSize();
   }
 
   public static void SetX(this Transform transform, float x) {

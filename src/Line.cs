@@ -11,7 +11,7 @@ public class Line : MonoBehaviour {
   void Start() {
     mesh = new Mesh();
     gameObject.AddComponent(typeof(MeshRenderer));
-    MeshFilter filter = gameObject.AddComponent(typeof(MeshFilter)) as MeshFilter;
+    MeshFilter filter = gameObject.AddComponent<MeshFilter>();
     filter.mesh = mesh;
     GetComponent<Renderer>().material = Resources.Load<Material>("line");
   }

@@ -26,7 +26,7 @@ namespace Views {
 			stats = ModelLocator.GetModelInstance<Stats>();
 			root = Main.root;
 			
-			_container = (GameObject.Instantiate(Resources.Load<GameObject>("Views/" + containerName)) as GameObject).GetComponent<dfPanel>();
+			_container = GameObject.Instantiate(Resources.Load<GameObject>("Views/" + containerName)).GetComponent<dfPanel>();
 			root.AddControl(container);
 			PositionContainer();
 			

@@ -24,7 +24,6 @@ using ErrorReporter = com.beltelor.LORVARELLib.Logger.ErrorReporter;
 using Log = com.beltelor.LORVARELLib.Logger.Log;
 using Logger = com.beltelor.LORVARELLib.Logger.Logger;
 using LoggerImpl = com.beltelor.LORVARELLib.Logger.LoggerImpl;
-using UnityEngine;
 using com.beltelor.LORVARELLib.Functional.Matching;
 
 namespace com.beltelor.LORVARELGame {
@@ -194,8 +193,7 @@ namespace com.beltelor.LORVARELGame {
     ) {
       // The log level is applied first so that logging during the rest of construction already
       // uses it.
-      var logLvlStr = ReadLogLevel.read();
-      logLvlStr.each(v => Log.level = v);
+      ReadLogLevel.read().each(v => Log.level = v);
 
       // Error reporting is registered before any analytics or config work, so failures in those
       // steps can be reported.

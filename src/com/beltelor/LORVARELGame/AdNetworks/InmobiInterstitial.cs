@@ -3,7 +3,6 @@ using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Logger;
 using com.beltelor.LORVARELLib.Threads;
 using UnityEngine;
-using AndroidJavaObject = UnityEngine.AndroidJavaObject;
 
 namespace com.beltelor.LORVARELGame.AdNetworks {
   /// <summary>
