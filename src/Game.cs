@@ -262,8 +262,8 @@ public class Game {
 			}
 		
 		}
-		foreach(var line in obstacles) { 
-			line.Destroy();
+		foreach(var obstacle in obstacles) { 
+			obstacle.Destroy();
 		}
 		obstacles = newObstacles;
 	}
@@ -611,7 +611,7 @@ public class Game {
 
         // Counts, per piece, the mice inside it; charType 4 is skipped because those characters
         // are allowed to end up on a cut-off piece.
-        var lengths = polygons.Select(p => {
+        var mouseCounts = polygons.Select(p => {
             DebugLine(p, new Color32(200, 0, 0, 255));
             int t = 0;
             foreach(var mouse in mouses) {
@@ -628,7 +628,7 @@ public class Game {
         int target = 0;
         for (int i = 1; i < polygons.Count; i++)
         {
-            if (lengths[i] > lengths[target])
+            if (mouseCounts[i] > mouseCounts[target])
             {
                 target = i;
             }
@@ -637,7 +637,7 @@ public class Game {
 
         // If the best piece still lacks some counted mice, the mice outside it are marked and the
         // cut is refused.
-        if (lengths[target] < mouses.Count(mouse => mouse.charType != 4))
+        if (mouseCounts[target] < mouses.Count(mouse => mouse.charType != 4))
         {
             Debug.Log("Mouses on different sizes");
             foreach (var mouse in mouses) {

@@ -29,7 +29,7 @@ public class LevelReader {
     }
   }
 
-  public void LoadLevel(string name, Game main, float w, float h) {
+  public void LoadLevel(string name, Game game, float w, float h) {
     if (!levels.ContainsKey(name)) {
       Debug.Log("Level not found: " + name);
       // An unknown level name falls back to "1-1".
@@ -47,11 +47,11 @@ public class LevelReader {
     float scale = CalculateScale(realW, realH, w, h);
     vectors = vectors.Select(v => (v - min) * scale).ToList();
     vectors = Geometry.RemoveDuplicatesInPoly(vectors);
-    main.CreateMesh(vectors);
+    game.CreateMesh(vectors);
     foreach (XmlNode obstacle in level.SelectNodes("./path[@Color='#800000']")) {
-      main.AddObstacle(PathToVectors(obstacle).Select(v => (v - min) * scale).ToList());
+      game.AddObstacle(PathToVectors(obstacle).Select(v => (v - min) * scale).ToList());
     }
-    int enemyShadowN = 1;
+    int mouseNumber = 1;
     foreach (XmlNode enemy in level.SelectNodes("image")) {
       // The type is the image file name without folder or extension, so "img/mouse.png" gives
       // "mouse".
@@ -61,9 +61,9 @@ public class LevelReader {
       // Y is negated to match the flip applied in PathToVectors.
       Vector2 pos = new Vector2(x, -y);
       pos = (pos - min) * scale;
-      main.AddMouse(pos, type, enemyShadowN++);
+      game.AddMouse(pos, type, mouseNumber++);
     }
-    main.startArea = Geometry.Area(vectors);
+    game.startArea = Geometry.Area(vectors);
   }
 
   private static List<Vector2> PathToVectors(XmlNode path) {

@@ -280,9 +280,9 @@ public class Main : UnityEngine.MonoBehaviour {
 				ShowUnlockWorld(world);
 			} else {
 				this.world = world;
-				LevelSelectScreen wss = sm.GetScreen<LevelSelectScreen>();
-				wss.Init(ToWorldSelect, ToStory, world, ToGame);
-				sm.ShowScreen(wss);
+				LevelSelectScreen lss = sm.GetScreen<LevelSelectScreen>();
+				lss.Init(ToWorldSelect, ToStory, world, ToGame);
+				sm.ShowScreen(lss);
 			}
 		}
 	}

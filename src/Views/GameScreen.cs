@@ -226,9 +226,9 @@ namespace Views {
 				var bolt = container.Find("Power");
 				// Slides the bar so that the centre of Panel 1 lines up with the centre of the
 				// bolt button.
-				float powerWidth = first.Position.x+first.Width/2;
-				float boltWidth = bolt.Position.x+bolt.Width/2;
-				Go.to(powers, 0.3f, new GoTweenConfig().vector3Prop("Position", new Vector3(boltWidth-powerWidth, powers.Position.y, powers.Position.z), false).setEaseType(GoEaseType.CubicIn));
+				float firstCenterX = first.Position.x+first.Width/2;
+				float boltCenterX = bolt.Position.x+bolt.Width/2;
+				Go.to(powers, 0.3f, new GoTweenConfig().vector3Prop("Position", new Vector3(boltCenterX-firstCenterX, powers.Position.y, powers.Position.z), false).setEaseType(GoEaseType.CubicIn));
 			}
 			else {
 				PowersHide();

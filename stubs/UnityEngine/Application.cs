@@ -28,12 +28,12 @@ namespace UnityEngine {
   public static class PlayerPrefs {
     static Dictionary<string, string[]> prefs; // key -> [kind i/s, value]
     static string loadedFrom;
-    static string File => Path.Combine(StandIn.dataPath, "PlayerPrefs.json");
+    static string FilePath => Path.Combine(StandIn.dataPath, "PlayerPrefs.json");
     static Dictionary<string, string[]> P {
       get {
-        if (prefs == null || loadedFrom != File) {
-          loadedFrom = File;
-          prefs = System.IO.File.Exists(File) ? JsonSerializer.Deserialize<Dictionary<string, string[]>>(System.IO.File.ReadAllText(File)) : new Dictionary<string, string[]>();
+        if (prefs == null || loadedFrom != FilePath) {
+          loadedFrom = FilePath;
+          prefs = System.IO.File.Exists(FilePath) ? JsonSerializer.Deserialize<Dictionary<string, string[]>>(System.IO.File.ReadAllText(FilePath)) : new Dictionary<string, string[]>();
         }
         return prefs;
       }
@@ -47,7 +47,7 @@ namespace UnityEngine {
     public static bool HasKey(string key) => P.ContainsKey(key);
     public static void Save() {
       Directory.CreateDirectory(StandIn.dataPath);
-      System.IO.File.WriteAllText(File, JsonSerializer.Serialize(P));
+      System.IO.File.WriteAllText(FilePath, JsonSerializer.Serialize(P));
     }
   }
 

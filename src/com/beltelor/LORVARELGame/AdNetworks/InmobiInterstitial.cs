@@ -6,11 +6,11 @@ using UnityEngine;
 
 namespace com.beltelor.LORVARELGame.AdNetworks {
   /// <summary>
-  /// The Java IMInterstitial is built later on the UI thread. Until loaded is true, incentivized is
+  /// The Java IMInterstitial is built later on the UI thread. Until loaded is true, imInterstitial is
   /// null and getState must not be called.
   /// </summary>
   class InmobiInterstitial {
-    volatile AndroidJavaObject incentivized;
+    volatile AndroidJavaObject imInterstitial;
     public volatile bool loaded;
     public IncentivisedListener incListener;
     public InterstitialListener interstitialListener;
@@ -39,24 +39,24 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 
       // The object is published before loaded is set, so a reader that sees loaded true also sees
       // the object.
-      incentivized = interstitial;
+      imInterstitial = interstitial;
       // True once loading was requested. It does not mean an ad has arrived; isReady checks that.
       loaded = true;
     }
 
     public void show() {
       AndroidActivity.runOnUI(delegate {
-        incentivized.Call("show");
+        imInterstitial.Call("show");
       });
     }
 
     public string getState() {
       // The state name is lowercased so it can be compared with "ready".
-      return incentivized.Call<AndroidJavaObject>("getState").Call<string>("toString").ToLower();
+      return imInterstitial.Call<AndroidJavaObject>("getState").Call<string>("toString").ToLower();
     }
 
     public bool isReady() {
-      // loaded is checked first because getState reads incentivized, which is null before loading.
+      // loaded is checked first because getState reads imInterstitial, which is null before loading.
       return loaded && getState() == "ready";
     }
 

@@ -9,12 +9,12 @@ using UnityEngine;
 namespace com.beltelor.LORVARELGame.AdNetworks {
   static class LeadboltAdNet {
     public static Option<IAdNetworkProvider> apply(LORVARELConfig config) {
-      var hasInterstitials = config.adNetInterstitialsEnabled(_ => _.leadboltDirectEnabled);
+      var interstitialsEnabled = config.adNetInterstitialsEnabled(_ => _.leadboltDirectEnabled);
       var incentivizedEnabled = config.adNetIncentivizedEnabled(_ => _.leadboltDirectEnabled);
 
       // Returns none on platforms other than Android and iPhone, even when the network is enabled.
       if (
-        !(hasInterstitials || incentivizedEnabled) ||
+        !(interstitialsEnabled || incentivizedEnabled) ||
         (Application.platform != RuntimePlatform.Android && Application.platform != RuntimePlatform.IPhonePlayer)
       ) return F.none<IAdNetworkProvider>();
 
@@ -64,7 +64,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       AppTrackerAndroid.startSession(config_.appFireworksKey);
       if (incentivizedEnabled) AppTrackerAndroid.loadModuleToCache("video");
 
-      var interstitialFns = hasInterstitials.opt(() =>
+      var interstitialFns = interstitialsEnabled.opt(() =>
         new InterstitialFns(
           refresh: () => {
             if (Log.isDebug) Log.rdebug("LeadboltDirect: requesting interstitial");

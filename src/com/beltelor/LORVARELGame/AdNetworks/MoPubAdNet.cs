@@ -50,11 +50,11 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
                     var adUnit = isTablet ? config.moPub.tabletBannerAdId : config.moPub.bannerAdId;
                     // Only Top and Bottom are mapped; any other type throws before a banner is
                     // created.
-                    var size =
+                    var placement =
                         type == Config.BannerCfg.Type.Top ? MoPubAdPlacement.TopCenter :
                         type == Config.BannerCfg.Type.Bottom ? MoPubAdPlacement.BottomCenter :
                         F.throws<MoPubAdPlacement>(new System.ArgumentException($"Unknown mopub banner type: {type}"));
-                    MoPubAndroid.createBanner(adUnit, size);
+                    MoPubAndroid.createBanner(adUnit, placement);
                     return true;
                 };
                 // Hiding destroys the banner, so the next show creates a new one.
