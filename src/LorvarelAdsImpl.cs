@@ -75,7 +75,8 @@ public class LorvarelAdsImpl : LORVARELAds {
 
     var manual = config.interstitials.flatMap(a => a.manual);
     // Seeds the manual timer so the first manual interstitial is allowed once Time.time passes the
-    // configured delay. With cooldown 60 and delay 30 it stores -30, and 188 then yields 30.
+    // configured delay. With cooldown 60 and delay 30 it stores -30, and lastManualInterstitial +
+    // cooldown in showInterstitial then yields 30.
     // Without manual config the cooldown is none, so showInterstitial never reads this value.
     lastManualInterstitial = manual.map(a => 0 - a.cooldown + a.delay).getOrElse(() => int.MinValue);
     manualInterstitialCooldown = manual.map(a => a.cooldown);
@@ -195,8 +196,8 @@ public class LorvarelAdsImpl : LORVARELAds {
       cooldown => {
         var now = (int) Time.time;
         var nextAvailableInterstitialShowTime = lastManualInterstitial + cooldown;
-        // Strictly greater, so the exact boundary second is refused. The global check at 207
-        // admits equality.
+        // Strictly greater, so the exact boundary second is refused. The global check in
+        // showInterstitialImpl admits equality.
         if (now > nextAvailableInterstitialShowTime) {
           // The manual cooldown is used up here even if the global cooldown or every network then
           // refuses to show.
