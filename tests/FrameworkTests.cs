@@ -49,7 +49,7 @@ namespace Tests {
     // "vungle:1,adcolony:2" as a rotation starting at index 0.
     static JsonNode Services(string nameCounts) => new JsonObject {
       ["start-index"] = 0,
-      ["networks"] = new JsonArray(nameCounts.Split(',').Select(nc => (JsonNode) new JsonObject {
+      ["networks"] = new JsonArray(nameCounts.Split(',').Select(nc => new JsonObject {
         ["name"] = nc.Split(':')[0], ["count"] = int.Parse(nc.Split(':')[1])
       }).ToArray())
     };

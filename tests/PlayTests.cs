@@ -6,8 +6,8 @@ using UnityEngine;
 using Xunit;
 
 namespace Tests {
-  /// <summary>Jobs 5 to 9: a level played, won, paused; power-ups; gifts. Each as a player reaches it.</summary>
-  public class PlayJobTests : JobTest {
+  /// <summary>A level played, won, paused; power-ups; gifts. Each as a player reaches it.</summary>
+  public class PlayTests : PlayerTest {
     static Mouse[] Mice { get { return UnityEngine.Object.FindObjectsOfType<Mouse>(); } }
     static Game game { get { return Mice[0].game; } }
     static Vector2[] Slab { get { return game.polygon.GetComponent<EdgeCollider2D>().points; } }

@@ -11,7 +11,7 @@ using UnityEngine;
 using Xunit;
 
 namespace Tests {
-  public class MenuJobTests : JobTest {
+  public class MenuTests : PlayerTest {
     static string Text(string path) { return ((dfLabel) Host.Find(path)).Text; }
     static string Sprite(string path) { return ((dfSprite) Host.Find(path)).SpriteName; }
     static void AssertDialog(string text) { Assert.Contains(text, Host.Shown().OfType<dfLabel>().Select(l => l.Text)); }
@@ -171,7 +171,7 @@ namespace Tests {
         Settings.SEED = true;
         Host.Build(StandIn.dataPath);
         Assert.False(Settings.SEED);
-        Assert.Equal(640 - 200 - 20, global::Main.root.Find("Rate").RelativePosition.x); // game.GUI: Rate 20 from the right
+        Assert.Equal(Screen.width - 200 - 20, global::Main.root.Find("Rate").RelativePosition.x); // game.GUI: Rate 20 from the right
       } finally { Settings.SEED = seed; }
     }
 

@@ -5,10 +5,10 @@ using Example;
 
 namespace Tests {
   /// <summary>
-  /// A job test starts the game as a player does: the scene built by the example host, with fresh
+  /// A player test starts the game as a player does: the scene built by the example host, with fresh
   /// saved progress in a folder of its own.
   /// </summary>
-  public abstract class JobTest {
+  public abstract class PlayerTest {
     // The test run is one app run: the game is started once through Main, as on a device, before
     // any test, so its framework is set up with Main's callbacks.
     [ModuleInitializer]
@@ -16,7 +16,7 @@ namespace Tests {
 
     static string NewFolder() { return Path.Combine(Path.GetTempPath(), "cheese-tests", Guid.NewGuid().ToString("N")); }
 
-    protected JobTest() {
+    protected PlayerTest() {
       var folder = NewFolder();
       UnityEngine.StandIn.dataPath = folder;
       stats.Clear();
