@@ -117,9 +117,12 @@ namespace Tests {
 			Assert.True(cleared.GetGiftName(2, 1).isDefined);
 		}
 
-		// The level playing on the game screen, its gift given beforehand and its mice standing still.
+		// The level playing on the game screen from cleared stats, as a player test starts, its gift given
+		// beforehand and its mice standing still.
 		static Game Play(int world, int level) {
-			Example.Host.Build(FreshDir());
+			StandIn.dataPath = FreshDir();
+			ModelLocator.GetModelInstance<Stats>().Clear();
+			Example.Host.Build(StandIn.dataPath);
 			Main.camera.enabled = true;
 			ModelLocator.GetModelInstance<Stats>().GetGiftName(world, level);
 			Main.sm.ShowScreen(() => Main.sm.GetScreen<GameScreen>().Init(() => { }, world, level, () => { }));
